@@ -17,7 +17,6 @@ namespace java.lang.invoke
 		[global::System.Runtime.CompilerServices.MethodImpl(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		private InvokeDynamic()
 		{
-			Throwable.avh();
 			// Constructor always throws, so any reflective construction fails with InternalError.
 			throw new InternalError();
 		}

@@ -112,7 +112,7 @@ namespace com.zaldera.ifponto
 						}
 					}
 				}
-				batchait.state = BatchRequest.State.OK;
+				batchait.state = BatchRequest.State.DONE;
 				batchsProcessados++;
 			}
 			return 0;
@@ -330,11 +330,11 @@ namespace com.zaldera.ifponto
 					this.saveResults(jsonarrayResult);
 					if (ret > 0)
 					{
-						batch.state = BatchRequest.State.OK;
+						batch.state = BatchRequest.State.DONE;
 					}
 					else
 					{
-						batch.state = BatchRequest.State.ERROR;
+						batch.state = BatchRequest.State.FAIL;
 					}
 					batchsProcessados++;
 				}
@@ -356,11 +356,11 @@ namespace com.zaldera.ifponto
 				// Unreadable users are an error. An empty list is OK without contacting the clock.
 				if (jsonarrayUsers == null)
 				{
-					request.setState(UserWebRequest.State.ERROR);
+					request.setState(UserWebRequest.State.FAIL);
 				}
 				else if (jsonarrayUsers.size() < 1)
 				{
-					request.setState(UserWebRequest.State.OK);
+					request.setState(UserWebRequest.State.DONE);
 				}
 				else
 				{
@@ -369,18 +369,18 @@ namespace com.zaldera.ifponto
 					// No result rows at all is treated as a failure.
 					if (jsonarrayResult.size() < 1)
 					{
-						request.setState(UserWebRequest.State.ERROR);
+						request.setState(UserWebRequest.State.FAIL);
 					}
 					else
 					{
-						UserWebRequest.State state = UserWebRequest.State.OK;
+						UserWebRequest.State state = UserWebRequest.State.DONE;
 						java.util.Iterator iterator = jsonarrayResult.iterator();
 						while (iterator.hasNext())
 						{
 							JSONObject result = (JSONObject)iterator.next();
 							if (!result.get("cod_error").ToString().Equals("0"))
 							{
-								state = UserWebRequest.State.ERROR;
+								state = UserWebRequest.State.FAIL;
 								break;
 							}
 						}
