@@ -21,6 +21,24 @@ namespace tests
             }
         }
 
+        public static int FreePort()
+        {
+            System.Net.Sockets.TcpListener l = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+            l.Start();
+            int port = ((System.Net.IPEndPoint)l.LocalEndpoint).Port;
+            l.Stop();
+            return port;
+        }
+
+        /// <summary>POSTs JSON to the stand-in clock, as the tester's badge swipe does.</summary>
+        public static string Post(int port, string path, string json)
+        {
+            using (System.Net.Http.HttpClient client = new System.Net.Http.HttpClient())
+            {
+                return client.PostAsync("http://127.0.0.1:" + port + "/" + path, new System.Net.Http.StringContent(json)).Result.Content.ReadAsStringAsync().Result;
+            }
+        }
+
         public static string Folder(params string[] subfolders)
         {
             string folder = Path.Combine(Path.GetTempPath(), "ifponto-" + Guid.NewGuid().ToString("N"));
