@@ -39,6 +39,14 @@ namespace tests
             }
         }
 
+        public static string Get(int port, string path)
+        {
+            using (System.Net.Http.HttpClient client = new System.Net.Http.HttpClient())
+            {
+                return client.GetStringAsync("http://127.0.0.1:" + port + "/" + path).Result;
+            }
+        }
+
         public static string Folder(params string[] subfolders)
         {
             string folder = Path.Combine(Path.GetTempPath(), "ifponto-" + Guid.NewGuid().ToString("N"));
