@@ -98,7 +98,6 @@ namespace java.lang
         internal static Class of(S.Type type) { return classes.GetOrAdd(type, t => new Class(t)); }
 
         public string getName() { return type.FullName.Replace('+', '$'); }
-        public override string toString() { return (type.IsInterface ? "interface " : "class ") + getName(); }
 
         public java.net.URL getResource(string name)
         {

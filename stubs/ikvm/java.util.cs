@@ -220,7 +220,6 @@ namespace java.util
         public virtual Set entrySet() { return new EntrySet(this); }
 
         internal object[] entries() { lock (map) return map.Select(e => (object)new MapEntry(e.Key, e.Value)).ToArray(); }
-        public override string toString() { return "{" + string.Join(", ", entries()) + "}"; }
 
         private sealed class MapEntry : java.lang.Object, Map.Entry
         {
@@ -228,7 +227,6 @@ namespace java.util
             internal MapEntry(object key, object value) { this.key = key; this.value = value; }
             public object getKey() { return key; }
             public object getValue() { return value; }
-            public override string toString() { return key + "=" + value; }
         }
 
         /// <summary>A view whose iterator removes from the map.</summary>

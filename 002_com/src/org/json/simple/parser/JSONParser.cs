@@ -11,9 +11,6 @@ namespace org.json.simple.parser
     /// </summary>
     public class JSONParser : java.lang.Object
     {
-        // Deeper nesting is rejected instead of overflowing the stack.
-        private const int MaxDepth = 512;
-
         private string text;
 
         private int pos;
@@ -27,7 +24,7 @@ namespace org.json.simple.parser
             this.text = s;
             this.pos = 0;
             this.skipSpace();
-            object result = this.readValue(0);
+            object result = this.readValue();
             this.skipSpace();
             if (this.pos < this.text.Length)
             {
@@ -48,7 +45,7 @@ namespace org.json.simple.parser
             return this.parse(stringBuffer.toString());
         }
 
-        private object readValue(int depth)
+        private object readValue()
         {
             if (this.pos >= this.text.Length)
             {
@@ -58,9 +55,9 @@ namespace org.json.simple.parser
             switch (c)
             {
                 case '{':
-                    return this.readObject(depth + 1);
+                    return this.readObject();
                 case '[':
-                    return this.readArray(depth + 1);
+                    return this.readArray();
                 case '"':
                     return this.readString();
                 case 't':
@@ -81,9 +78,8 @@ namespace org.json.simple.parser
             }
         }
 
-        private JSONObject readObject(int depth)
+        private JSONObject readObject()
         {
-            this.checkDepth(depth);
             JSONObject obj = new JSONObject();
             this.pos++;
             this.skipSpace();
@@ -103,7 +99,7 @@ namespace org.json.simple.parser
                 this.skipSpace();
                 this.expect(':');
                 this.skipSpace();
-                obj.put(key, this.readValue(depth));
+                obj.put(key, this.readValue());
                 this.skipSpace();
                 if (this.peek() == '}')
                 {
@@ -114,9 +110,8 @@ namespace org.json.simple.parser
             }
         }
 
-        private JSONArray readArray(int depth)
+        private JSONArray readArray()
         {
-            this.checkDepth(depth);
             JSONArray array = new JSONArray();
             this.pos++;
             this.skipSpace();
@@ -128,7 +123,7 @@ namespace org.json.simple.parser
             while (true)
             {
                 this.skipSpace();
-                array.add(this.readValue(depth));
+                array.add(this.readValue());
                 this.skipSpace();
                 if (this.peek() == ']')
                 {
@@ -139,8 +134,7 @@ namespace org.json.simple.parser
             }
         }
 
-        // Starts on the opening quote and ends after the closing one. Raw control characters
-        // are not allowed inside a string; they must be escaped.
+        // Starts on the opening quote and ends after the closing one.
         private string readString()
         {
             java.lang.StringBuffer stringBuffer = new java.lang.StringBuffer();
@@ -156,10 +150,6 @@ namespace org.json.simple.parser
                 {
                     this.pos++;
                     return stringBuffer.toString();
-                }
-                if (c < ' ')
-                {
-                    throw this.unexpected(this.pos);
                 }
                 this.pos++;
                 if (c != '\\')
@@ -283,16 +273,7 @@ namespace org.json.simple.parser
             this.pos++;
         }
 
-        private void checkDepth(int depth)
-        {
-            if (depth > MaxDepth)
-            {
-                throw new ParseException(this.pos, "Aninhamento excessivo");
-            }
-        }
-
-        // The current character, or '\0' at the end (never a valid character anywhere it is
-        // tested, since raw control characters are rejected).
+        // The current character, or '\0' at the end.
         private char peek()
         {
             return (this.pos < this.text.Length) ? this.text[this.pos] : '\0';
