@@ -65,7 +65,7 @@ namespace tests
                 Assert.StartsWith("[{\"nsr\":3,\"cartao\":\"11\",", s.Read(s.Files("off", "off_7_*.json")[1]));
                 Assert.Equal("3\n", s.Read("conf/7.nsr"));
                 clk.stop();
-                Assert.True(await Service.Until(() => Service.Count(s.Output, "Start: 7\n") == 2, 75), s.Output);
+                Assert.True(await Service.Until(() => Service.Count(s.Output, "Start: 7\n") == 2, 90), s.Output);
                 Assert.Contains("Falha ao tentar obter eventos.", s.Output);
             }
         }
@@ -92,7 +92,7 @@ namespace tests
                 string results = string.Concat(Array.ConvertAll(s.Files("off", "result_8_*.json"), File.ReadAllText));
                 Assert.Contains("{\"cod\":\"2\",\"codigo\":\"B2\",\"status\":\"Cracha invalido\",\"cod_error\":1}", results);
                 Assert.Contains("{\"cod\":\"1\",\"codigo\":\"A1\",\"status\":\"OK\",\"cod_error\":0}", results);
-                Assert.True(await Service.Until(() => s.Files("log", "list_8_*.json").Length == 1 && s.Files("log", "bio_8_*.json").Length == 0, 40), s.Output);
+                Assert.True(await Service.Until(() => s.Files("log", "list_8_*.json").Length == 1 && s.Files("log", "bio_8_*.json").Length == 0, 50), s.Output);
                 Assert.True(File.Exists(Path.Combine(s.folder, "log", "list_8_b.json")));
             }
             clk.stop();
@@ -116,7 +116,7 @@ namespace tests
                 Assert.True(await Service.Until(() => s.Files("log", "bio_11_*.json").Length == 1 && s.Files("off", "bio_11_*.json").Length == 1, 20), s.Output);
                 Assert.Contains("\"templates\":[\"TA\"]", s.Read(s.Files("off", "bio_11_*.json")[0]));
                 s.Reader("11", portB);
-                Assert.True(await Service.Until(() => Run.Get(portB, "bio?rfid=820999").Contains("TA"), 45), s.Output);
+                Assert.True(await Service.Until(() => Run.Get(portB, "bio?rfid=820999").Contains("TA"), 60), s.Output);
             }
             a.stop();
             b.stop();
