@@ -115,6 +115,8 @@ namespace java.io
         internal IO.Stream stream;
         protected InputStream() { }
         internal InputStream(IO.Stream stream) { this.stream = stream; }
+        internal static InputStream of(IO.Stream stream) { return new StreamInput(stream); }
+        private sealed class StreamInput : InputStream { internal StreamInput(IO.Stream s) : base(s) { } }
         public virtual void close() { IOException.run(() => stream.Dispose()); }
     }
 

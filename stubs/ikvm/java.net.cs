@@ -113,7 +113,7 @@ namespace java.net
         {
             int code = getResponseCode();
             if (code >= 400) throw new IOException("Server returned HTTP response code: " + code + " for URL: " + url);
-            return new FileInputStreamOf(new S.IO.MemoryStream(answer));
+            return InputStream.of(new S.IO.MemoryStream(answer));
         }
 
         public override void disconnect() { }
@@ -133,11 +133,6 @@ namespace java.net
             public override long Seek(long offset, S.IO.SeekOrigin origin) { throw new S.NotSupportedException(); }
             public override void SetLength(long value) { throw new S.NotSupportedException(); }
             public override void Write(byte[] buffer, int offset, int count) { inner.Write(buffer, offset, count); }
-        }
-
-        private sealed class FileInputStreamOf : InputStream
-        {
-            internal FileInputStreamOf(S.IO.Stream s) : base(s) { }
         }
     }
 
@@ -162,13 +157,8 @@ namespace java.net
         public Socket() { }
         internal Socket(Net.Sockets.Socket socket) { this.socket = socket; stream = new Net.Sockets.NetworkStream(socket, false); }
         public virtual OutputStream getOutputStream() { return OutputStream.of(stream); }
-        public virtual InputStream getInputStream() { return new SocketInput(stream); }
+        public virtual InputStream getInputStream() { return InputStream.of(stream); }
         public virtual void close() { IOException.run(() => socket.Close()); }
-
-        private sealed class SocketInput : InputStream
-        {
-            internal SocketInput(S.IO.Stream s) : base(s) { }
-        }
     }
 
     public class URLDecoder : java.lang.Object
