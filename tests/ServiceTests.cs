@@ -110,13 +110,13 @@ namespace tests
             Run.Post(portA, "bio", "[{\"rfid\":820999,\"templates\":[\"TA\"]}]");
             using (Service s = new Service())
             {
-                s.Reader("10", portA, ",\"centralizador\":\"1\"");
-                s.Write("log/prebio_11_x.json", "[{\"cod\":\"1\",\"codigo\":\"A1\",\"nome\":\"Ana\",\"nro_cartao\":[{\"nro\":\"1234567\"}]}]");
-                s.Start();
-                Assert.True(await Service.Until(() => s.Files("log", "bio_11_*.json").Length == 1 && s.Files("off", "bio_11_*.json").Length == 1, 20), s.Output);
-                Assert.Contains("\"templates\":[\"TA\"]", s.Read(s.Files("off", "bio_11_*.json")[0]));
                 s.Reader("11", portB);
-                Assert.True(await Service.Until(() => Run.Get(portB, "bio?rfid=820999").Contains("TA"), 60), s.Output);
+                s.Reader("10", portA, ",\"centralizador\":\"1\"");
+                s.Write("log/prebio_11_x.json", "[{\"cod\":\"1\",\"codigo\":\"A1\",\"nro_cartao\":[{\"nro\":\"1234567\"}]},{\"cod\":\"2\",\"codigo\":\"B2\",\"nro_cartao\":[{\"nro\":\"55\"}]}]");
+                s.Start();
+                Func<string> results = () => string.Concat(Array.ConvertAll(s.Files("off", "result_11_*.json"), File.ReadAllText));
+                Assert.True(await Service.Until(() => results().Contains("{\"cod\":\"1\",\"codigo\":\"A1\",\"status\":\"OK\",\"cod_error\":0}") && Run.Get(portB, "bio?rfid=820999").Contains("\"templates\":[\"TA\"]"), 90), s.Output);
+                Assert.False(results().Contains("B2") || s.Output.Contains("Falha ao tentar processar: 'log/prebio_11_x.json'"), s.Output);
             }
             a.stop();
             b.stop();

@@ -304,7 +304,8 @@ namespace com.zaldera.ifponto
 		}
 
 		/// <summary>
-		/// Processes every pending "list_" batch, then every "bio_" batch, for this clock. A batch
+		/// Processes every pending "list_" batch, then every "&lt;folder&gt;/bio_" batch (a
+		/// "prebio_" file is left to the centralizing clock), for this clock. A batch
 		/// is OK only when the performer returns more than 0; otherwise it is ERROR.
 		/// </summary>
 		private int sendBatchRequest()
@@ -313,7 +314,7 @@ namespace com.zaldera.ifponto
 			object[][] performers = new object[][]
 			{
 				new object[] { "list_", Device.list },
-				new object[] { "bio_", Device.bio }
+				new object[] { new StringBuilder().append(java.io.File.separator).append("bio_").toString(), Device.bio }
 			};
 			for (int i = 0; i < performers.Length; i++)
 			{
