@@ -7,7 +7,7 @@ namespace org.json.simple
     /// HashMap ones. Keys are printed as JSON strings from their text, values through JSONValue.
     /// </summary>
     [Serializable]
-    public class JSONObject : java.util.HashMap, JSONAware, JSONStreamAware
+    public class JSONObject : java.util.HashMap, JSONAware
     {
         public JSONObject()
         {
@@ -23,11 +23,6 @@ namespace org.json.simple
         public virtual string toJSONString()
         {
             return toJSONString(this);
-        }
-
-        public virtual void writeJSONString(java.io.Writer w)
-        {
-            writeJSONString(this, w);
         }
 
         // Gives "null" for a null map and "{}" for an empty one. Pairs come in the map's
@@ -59,35 +54,6 @@ namespace org.json.simple
             }
             stringBuffer.append('}');
             return stringBuffer.toString();
-        }
-
-        // Streaming counterpart of toJSONString(Map); the two produce the same text.
-        public static void writeJSONString(java.util.Map map, java.io.Writer w)
-        {
-            if (map == null)
-            {
-                w.write("null");
-                return;
-            }
-            bool flag = true;
-            java.util.Iterator iterator = ((java.util.HashMap)map).entrySet().iterator();
-            w.write('{');
-            while (iterator.hasNext())
-            {
-                if (flag)
-                {
-                    flag = false;
-                }
-                else
-                {
-                    w.write(',');
-                }
-                java.util.Map.Entry entry = (java.util.Map.Entry)iterator.next();
-                w.write(keyText(entry.getKey()));
-                w.write(':');
-                JSONValue.writeJSONString(entry.getValue(), w);
-            }
-            w.write('}');
         }
 
         // A key is always written as a quoted string; a null key becomes "null" in quotes.

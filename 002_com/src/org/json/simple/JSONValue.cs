@@ -44,35 +44,9 @@ namespace org.json.simple
             return value.ToString();
         }
 
-        // Writes the same text as toJSONString(value), letting stream-aware values write
-        // themselves.
+        // Writes the same text as toJSONString(value).
         public static void writeJSONString(object value, java.io.Writer w)
         {
-            if (value == null)
-            {
-                w.write("null");
-                return;
-            }
-            if (value is JSONStreamAware)
-            {
-                ((JSONStreamAware)value).writeJSONString(w);
-                return;
-            }
-            if (value is JSONAware)
-            {
-                w.write(((JSONAware)value).toJSONString());
-                return;
-            }
-            if (value is java.util.Map)
-            {
-                JSONObject.writeJSONString((java.util.Map)value, w);
-                return;
-            }
-            if (value is java.util.List)
-            {
-                JSONArray.writeJSONString((java.util.List)value, w);
-                return;
-            }
             w.write(toJSONString(value));
         }
 
