@@ -71,7 +71,7 @@ namespace tests
             JSONArray punches = new JSONArray();
             Assert.Equal(3, device.getEvents(punches));
             Assert.StartsWith("[{\"nsr\":2,\"cartao\":\"1234567\",\"datahora\":\"2023-11-14 22:13:2", punches.toJSONString());
-            Assert.Equal("11", ((JSONObject)punches.get(1)).get("cartao"));
+            Assert.Equal("100001", ((JSONObject)punches.get(1)).get("cartao"));
         }
 
         [Fact]

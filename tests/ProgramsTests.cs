@@ -39,6 +39,9 @@ namespace tests
             Assert.Equal(expected, Run.Java(folder, "com.zaldera.ifponto.User", "h.json").output);
             Assert.Equal(expected, Run.Java(folder, "com.zaldera.ifponto.User", "users.ser").output);
             Assert.Equal(1, Run.Java(folder, "com.zaldera.ifponto.User").code);
+            File.WriteAllText(Path.Combine(folder, "none.json"), "[]");
+            Assert.Equal("Qty: 0\n", Run.Java(folder, "com.zaldera.ifponto.User", "none.json").output);
+            Assert.Equal("Qty: 0\n", Run.Java(folder, "com.zaldera.ifponto.User", "missing.ser").output);
         }
     }
 }

@@ -103,7 +103,7 @@ namespace tests
             web.status = 202;
             Assert.Null(Getopts.httpGetJSON(device, host, port, "x", ""));
             web.status = 404;
-            Assert.Throws<java.io.IOException>(() => Getopts.httpGetJSON(device, host, port, "x", ""));
+            Assert.Null(Getopts.httpGetJSON(device, host, port, "x", ""));
         }
 
         [Fact]

@@ -56,6 +56,7 @@ namespace tests
             Assert.Equal(new[] { "a", "b" }, tokens.getArray());
             ItemList joined = new ItemList("a|b", "|");
             Assert.Equal("a|b", joined.toString());
+            Assert.Equal(new[] { "a,b" }, new ItemList("a,b", "").getArray());
         }
 
         private static User Users(params string[] rfids)

@@ -58,6 +58,16 @@ namespace tests
 
         public static int Count(string text, string part) { return text.Split(part).Length - 1; }
 
+        /// <summary>Whether some process still holds the file open.</summary>
+        public static bool Open(string path)
+        {
+            foreach (string proc in Directory.GetDirectories("/proc"))
+            {
+                try { if (Directory.GetFiles(proc + "/fd").Any(fd => new FileInfo(fd).LinkTarget == path)) return true; } catch (Exception) { }
+            }
+            return false;
+        }
+
         public void Dispose()
         {
             if (process != null && !process.HasExited) process.Kill(true);

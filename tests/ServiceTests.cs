@@ -32,6 +32,7 @@ namespace tests
                 Assert.Equal(1, Service.Count(s.Output, "Start: 3\n"));
                 Assert.Equal(0, Service.Count(s.Output, "Start: 4\n"));
                 Assert.False(File.Exists(Path.Combine(s.folder, "log", "status_4.json")));
+                Assert.False(Service.Open(Path.Combine(s.folder, "log", "config_5.json")));
             }
             clk.stop();
         }
@@ -62,7 +63,7 @@ namespace tests
                 Assert.True(await Service.Until(() => Service.Count(s.Output, "NSR: 2 (2)") == 2, 10), s.Output);
                 Run.Post(port, "punch", "{\"rfid\":65537}");
                 Assert.True(await Service.Until(() => s.Files("off", "off_7_*.json").Length == 2, 45), s.Output);
-                Assert.StartsWith("[{\"nsr\":3,\"cartao\":\"11\",", s.Read(s.Files("off", "off_7_*.json")[1]));
+                Assert.StartsWith("[{\"nsr\":3,\"cartao\":\"100001\",", s.Read(s.Files("off", "off_7_*.json")[1]));
                 Assert.Equal("3\n", s.Read("conf/7.nsr"));
                 clk.stop();
                 Assert.True(await Service.Until(() => Service.Count(s.Output, "Start: 7\n") == 2, 90), s.Output);

@@ -15,7 +15,7 @@ namespace tests
         /// <summary>Sends one request line and reads the answer until the server closes.</summary>
         public static string Get(int port, string target)
         {
-            using (TcpClient client = new TcpClient("127.0.0.1", port))
+            using (TcpClient client = new TcpClient("127.0.0.1", port) { ReceiveTimeout = 60000 })
             {
                 NetworkStream stream = client.GetStream();
                 byte[] request = Encoding.ASCII.GetBytes("GET " + target + " HTTP/1.1\r\nHost: ifponto\r\n\r\n");
@@ -102,6 +102,10 @@ namespace tests
                 Assert.True(DateTime.UtcNow - start < TimeSpan.FromSeconds(5));
                 Assert.StartsWith("HTTP/1.1 200 OK\r\n", online);
                 Assert.Equal("250x250", Web.PngSize(online));
+                // Request lines with no slash or no space after the target get the queue; a bad escape fails.
+                Assert.StartsWith("HTTP/1.1 200 OK\r\n", Web.Get(s.webPort, "?nro=1"));
+                Assert.StartsWith("HTTP/1.1 200 OK\r\n", Web.Get(s.webPort, "nada\r\n"));
+                Assert.StartsWith("HTTP/1.1 500 Internal Error\r\n", Web.Get(s.webPort, "/?nro=1&users=%zz\r\n"));
                 Assert.False(waiting.IsCompleted);
             }
         }

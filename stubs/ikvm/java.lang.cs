@@ -274,17 +274,18 @@ namespace java.lang
         public static string newhelper(byte[] b) { return S.Text.Encoding.UTF8.GetString(b); }
         public static string valueOf(int i) { return i.ToString(CultureInfo.InvariantCulture); }
 
-        /// <summary>Java's %s, %d and %tX conversions (with n$ argument indexes).</summary>
+        /// <summary>Java's %s, %d (%0Nd pads with zeros) and %tX conversions (with n$ argument indexes).</summary>
         public static string format(string fmt, object[] args)
         {
             int next = 0;
-            return Regex.Replace(fmt, "%(?:(\\d+)\\$)?(t?)([a-zA-Z%])", m =>
+            return Regex.Replace(fmt, "%(?:(\\d+)\\$)?(t?)(?:0(\\d+))?([a-zA-Z%])", m =>
             {
-                if (m.Groups[3].Value == "%") return "%";
+                if (m.Groups[4].Value == "%") return "%";
                 object arg = args[m.Groups[1].Success ? int.Parse(m.Groups[1].Value) - 1 : next++];
+                if (m.Groups[3].Success) return S.Convert.ToInt64(arg.ToString(), CultureInfo.InvariantCulture).ToString("D" + m.Groups[3].Value, CultureInfo.InvariantCulture);
                 if (m.Groups[2].Value.Length == 0) return arg == null ? "null" : arg.ToString();
                 S.DateTimeOffset t = arg is java.util.Calendar c ? c.time() : S.DateTimeOffset.FromUnixTimeMilliseconds(((java.util.Date)arg).getTime()).ToLocalTime();
-                switch (m.Groups[3].Value)
+                switch (m.Groups[4].Value)
                 {
                     case "Y": return t.ToString("yyyy", CultureInfo.InvariantCulture);
                     case "m": return t.ToString("MM", CultureInfo.InvariantCulture);
@@ -292,7 +293,7 @@ namespace java.lang
                     case "H": return t.ToString("HH", CultureInfo.InvariantCulture);
                     case "M": return t.ToString("mm", CultureInfo.InvariantCulture);
                     case "S": return t.ToString("ss", CultureInfo.InvariantCulture);
-                    default: throw new UnsupportedOperationException("%t" + m.Groups[3].Value);
+                    default: throw new UnsupportedOperationException("%t" + m.Groups[4].Value);
                 }
             });
         }

@@ -163,7 +163,12 @@ namespace java.net
 
     public class URLDecoder : java.lang.Object
     {
-        public static string decode(string s, string enc) { return Net.WebUtility.UrlDecode(s); }
+        /// <summary>As Java's: a '%' not followed by two hex digits throws IllegalArgumentException.</summary>
+        public static string decode(string s, string enc)
+        {
+            if (S.Text.RegularExpressions.Regex.IsMatch(s, "%(?![0-9a-fA-F]{2})")) throw new IllegalArgumentException("URLDecoder: escape (%) invalido em " + s);
+            return Net.WebUtility.UrlDecode(s);
+        }
     }
 
     public class URLEncoder : java.lang.Object

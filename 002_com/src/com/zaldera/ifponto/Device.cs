@@ -141,12 +141,12 @@ namespace com.zaldera.ifponto
 				FileReader fileReader = new FileReader(this.getNSRFilename());
 				BufferedReader bufferedReader = new BufferedReader(fileReader);
 				line = bufferedReader.readLine();
+				bufferedReader.close();
+				fileReader.close();
 				if (line != null)
 				{
 					this.currentNSR = java.lang.Integer.parseInt(line);
 				}
-				bufferedReader.close();
-				fileReader.close();
 			}
 			catch (java.lang.NumberFormatException)
 			{
@@ -704,13 +704,14 @@ namespace com.zaldera.ifponto
 
 		/// <summary>
 		/// Reverse of the above. Bits 16 to 23 give the high part and bits 0 to 15 the low part,
-		/// joined with no padding. 820999 gives "12" and "34567", so "1234567".
+		/// padded to five digits. 820999 gives "12" and "34567", so "1234567", and 786999 gives
+		/// "12" and "00567", so "1200567".
 		/// </summary>
 		public static string convertRFID_code2nominal(long code)
 		{
 			long high = (code & 16711680L) >> 16;
 			long low = code & 65535L;
-			return new StringBuilder().append(high).append("").append(low).toString();
+			return new StringBuilder().append(high).append(java.lang.String.format("%05d", new object[] { java.lang.Long.valueOf(low) })).toString();
 		}
 
 		/// <summary>
@@ -745,7 +746,7 @@ namespace com.zaldera.ifponto
 				JSONObject jsonobject = new JSONObject();
 				// Pairs start at index 3 and become the constructor config, so "nro", "ip" and
 				// "porta" come from here.
-				for (int i = 3; i < strarr.Length; i += 2)
+				for (int i = 3; i + 1 < strarr.Length; i += 2)
 				{
 					jsonobject.put(strarr[i], strarr[i + 1]);
 				}

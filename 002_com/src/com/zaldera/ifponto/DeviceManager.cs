@@ -18,8 +18,15 @@ namespace com.zaldera.ifponto
             try
             {
                 java.io.FileReader fileReader = new java.io.FileReader(filename);
-                JSONObject jSONObject = (JSONObject)jSONParser.parse(fileReader);
-                fileReader.close();
+                JSONObject jSONObject;
+                try
+                {
+                    jSONObject = (JSONObject)jSONParser.parse(fileReader);
+                }
+                finally
+                {
+                    fileReader.close();
+                }
                 JSONObject jSONObject2 = jSONObject;
                 if (!jSONObject2.containsKey("nro"))
                 {

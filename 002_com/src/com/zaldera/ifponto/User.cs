@@ -51,7 +51,7 @@ namespace com.zaldera.ifponto
         public static User load(string filename)
         {
             User user = null;
-            FileInputStream istream;
+            FileInputStream istream = null;
             ObjectInputStream ostream;
             try
             {
@@ -61,6 +61,10 @@ namespace com.zaldera.ifponto
             catch (IOException exception)
             {
                 System.err.println(exception.getMessage());
+                if (istream != null)
+                {
+                    istream.close();
+                }
                 // Returns null when the file cannot be opened, and callers treat that as having no
                 // holders.
                 return null;
@@ -213,6 +217,7 @@ namespace com.zaldera.ifponto
                     {
                         n.json = u.json;
                         n.id = u.id;
+                        n.nro = u.nro;
                     }
                     else
                     {
@@ -557,7 +562,7 @@ namespace com.zaldera.ifponto
                 JSONObject userJSON = (JSONObject) parser.parse(json);
                 if (userJSON.containsKey("cartao"))
                 {
-                    cartao = (string) userJSON.get("cartao");
+                    cartao = Object.instancehelper_toString(userJSON.get("cartao"));
                 }
                 if (userJSON.containsKey("sentido"))
                 {
@@ -565,7 +570,7 @@ namespace com.zaldera.ifponto
                 }
                 if (userJSON.containsKey("canal"))
                 {
-                    canal = (string) userJSON.get("canal");
+                    canal = Object.instancehelper_toString(userJSON.get("canal"));
                 }
                 if (userJSON.containsKey("datahora"))
                 {
@@ -628,7 +633,7 @@ namespace com.zaldera.ifponto
                 }
                 if (userJSON.containsKey("cod_cartao"))
                 {
-                    cod_cartao = (string) userJSON.get("cod_cartao");
+                    cod_cartao = Object.instancehelper_toString(userJSON.get("cod_cartao"));
                 }
                 if (userJSON.containsKey("cod_pessoa"))
                 {
@@ -671,8 +676,9 @@ namespace com.zaldera.ifponto
                 System.exit(1);
             }
             User users;
-            // A .json file is turned into a list and also written to users.ser in the current
-            // directory. Any other file is read as a previously saved list.
+            // A .json file is turned into a list and, when it holds any holder, also written to
+            // users.ser in the current directory. Any other file is read as a previously saved
+            // list; one that cannot be read gives no holders.
             if (String.instancehelper_endsWith(argv[0], ".json"))
             {
                 JSONParser parser = new JSONParser();
@@ -680,7 +686,10 @@ namespace com.zaldera.ifponto
                 JSONArray jsona = (JSONArray) parser.parse(fr);
                 fr.close();
                 users = User.getUserList(jsona);
-                users.save("users.ser");
+                if (users != null)
+                {
+                    users.save("users.ser");
+                }
             }
             else
             {
@@ -694,7 +703,7 @@ namespace com.zaldera.ifponto
                     System.@out.println(new StringBuilder().append(aux.rfid).append(" - ").append(Object.instancehelper_toString(aux.json.get("name"))).ToString());
                 }
             }
-            System.@out.println(new StringBuilder().append("Qty: ").append(users.size()).ToString());
+            System.@out.println(new StringBuilder().append("Qty: ").append((users == null) ? 0 : users.size()).ToString());
         }
     }
 }

@@ -199,18 +199,24 @@ namespace com.zaldera.ifponto
 		{
 			string line = this.headers[0];
 			int begin = java.lang.String.instancehelper_indexOf(line, "/");
-			int end = java.lang.String.instancehelper_indexOf(line, "?");
+			int end = java.lang.String.instancehelper_indexOf(line, "?", begin);
+			if (begin < 0)
+			{
+				this.path = "";
+				this.query = "";
+				return;
+			}
 			if (end < 0)
 			{
 				end = java.lang.String.instancehelper_indexOf(line, " ", begin);
-				this.path = java.lang.String.instancehelper_substring(line, begin, end);
+				this.path = java.lang.String.instancehelper_substring(line, begin, (end < 0) ? java.lang.String.instancehelper_length(line) : end);
 				this.query = "";
 				return;
 			}
 			this.path = java.lang.String.instancehelper_substring(line, begin, end);
 			begin = end + 1;
 			end = java.lang.String.instancehelper_indexOf(line, " ", begin);
-			this.query = java.lang.String.instancehelper_substring(line, begin, end);
+			this.query = java.lang.String.instancehelper_substring(line, begin, (end < 0) ? java.lang.String.instancehelper_length(line) : end);
 			this.GET = new java.util.HashMap();
 			string[] pairs = java.lang.String.instancehelper_split(this.query, "&");
 			int pairCount = pairs.Length;
@@ -233,10 +239,10 @@ namespace com.zaldera.ifponto
 					}
 					this.GET.put(key, value);
 				}
-				catch (java.io.UnsupportedEncodingException ex)
+				catch (java.lang.Exception ex) when (ex is java.io.UnsupportedEncodingException || ex is java.lang.IllegalArgumentException)
 				{
 					this.state = UserWebRequest.State.fail;
-					this.verboseERROR("Falha ao tentar converter: " + pair[0] + " = " + pair[1]);
+					this.verboseERROR("Falha ao tentar converter: " + pairs[index]);
 					this.verboseERROR(java.lang.Throwable.instancehelper_getMessage(ex));
 				}
 				index++;
@@ -270,22 +276,25 @@ namespace com.zaldera.ifponto
 		protected internal virtual int sendQueue()
 		{
 			org.json.simple.JSONArray jSONArray = new org.json.simple.JSONArray();
-			java.util.Iterator it = UserWebRequest.onlineRequest.entrySet().iterator();
 			int num = 0;
-			while (it.hasNext())
+			lock (ikvm.@internal.ClassLiteral<UserWebRequest>.Value)
 			{
-				java.util.Map.Entry entry = (java.util.Map.Entry)it.next();
-				UserWebRequest userWebRequest = (UserWebRequest)entry.getValue();
-				org.json.simple.JSONArray users = userWebRequest.getUsers();
-				if (users == null)
+				java.util.Iterator it = UserWebRequest.onlineRequest.entrySet().iterator();
+				while (it.hasNext())
 				{
-					continue;
+					java.util.Map.Entry entry = (java.util.Map.Entry)it.next();
+					UserWebRequest userWebRequest = (UserWebRequest)entry.getValue();
+					org.json.simple.JSONArray users = (userWebRequest.GET == null) ? null : userWebRequest.getUsers();
+					if (users == null)
+					{
+						continue;
+					}
+					org.json.simple.JSONObject jSONObject = new org.json.simple.JSONObject();
+					jSONObject.put("nro", userWebRequest.nro);
+					jSONObject.put("users", users);
+					jSONArray.@add(jSONObject);
+					num++;
 				}
-				org.json.simple.JSONObject jSONObject = new org.json.simple.JSONObject();
-				jSONObject.put("nro", userWebRequest.nro);
-				jSONObject.put("users", users);
-				jSONArray.@add(jSONObject);
-				num++;
 			}
 			string text = jSONArray.toJSONString();
 			this.dos.writeBytes(UserWebRequest.IF_HTTP_200);
@@ -502,13 +511,16 @@ namespace com.zaldera.ifponto
 					this.state = UserWebRequest.State.closed;
 					return;
 				}
-				if (!this.GET.containsKey("users") || !this.GET.containsKey("nro"))
+				if (this.state != UserWebRequest.State.fail)
 				{
-					this.state = UserWebRequest.State.online;
-				}
-				else
-				{
-					this.state = UserWebRequest.State.wait;
+					if (!this.GET.containsKey("users") || !this.GET.containsKey("nro"))
+					{
+						this.state = UserWebRequest.State.online;
+					}
+					else
+					{
+						this.state = UserWebRequest.State.wait;
+					}
 				}
 				UserWebRequest.initImages(this);
 			}
@@ -596,6 +608,8 @@ namespace com.zaldera.ifponto
 				}
 				catch (java.io.IOException)
 				{
+					com.zaldera.utils.Verbosity.println("(UserWebRequest) Falha ao tentar abrir porta: " + i);
+					return;
 				}
 			}
 			else
@@ -620,7 +634,10 @@ namespace com.zaldera.ifponto
 					java.net.Socket socket = UserWebRequest.ssock.accept();
 					if (!UserWebRequest.webRequestHandler(socket))
 					{
-						com.zaldera.utils.Verbosity.clients.put(socket, new java.io.DataOutputStream(socket.getOutputStream()));
+						lock (ikvm.@internal.ClassLiteral<com.zaldera.utils.Verbosity>.Value)
+						{
+							com.zaldera.utils.Verbosity.clients.put(socket, new java.io.DataOutputStream(socket.getOutputStream()));
+						}
 					}
 				}
 				catch (java.io.IOException)
@@ -636,6 +653,7 @@ namespace com.zaldera.ifponto
 			catch (java.io.IOException)
 			{
 			}
+			UserWebRequest.ssock = null;
 		}
 	}
 }

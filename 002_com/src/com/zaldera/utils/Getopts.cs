@@ -158,7 +158,7 @@ namespace com.zaldera.utils
             }
 			
 			int responseCode = hurlc.getResponseCode();
-			System.String entireResp = getHTTPResponse(hurlc, delimiter);
+			System.String entireResp = (responseCode == 200) ? getHTTPResponse(hurlc, delimiter) : null;
 			
 			if (responseCode != 200)
 			{

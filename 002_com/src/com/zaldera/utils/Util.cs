@@ -110,12 +110,12 @@ namespace com.zaldera.utils
 		{
 			JSONParser jSONParser = new JSONParser();
 			JSONArray jSONArray = null;
+			FileReader fileReader = null;
 
 			try
 			{
-				FileReader fileReader = new FileReader(str);
+				fileReader = new FileReader(str);
 				jSONArray = (JSONArray) jSONParser.parse(fileReader);
-				fileReader.close();
 			}
 			catch (FileNotFoundException)
 			{
@@ -138,6 +138,13 @@ namespace com.zaldera.utils
 				}
 				v.verboseERROR(new StringBuilder().append("Erro ao tentar ler JSON: ").append(str).append("'").ToString());
 				v.verboseERROR(Throwable.instancehelper_getMessage(ex2));
+			}
+			finally
+			{
+				if (fileReader != null)
+				{
+					fileReader.close();
+				}
 			}
 			return jSONArray;
 		}

@@ -5,7 +5,7 @@ namespace com.zaldera.utils
     public abstract partial class Verbosity : java.lang.Object
     {
         /// <summary>
-        /// Shared by all instances. Once it is set, serverRun returns at once without opening
+        /// Shared by all instances. While it is set, serverRun returns at once without opening
         /// another socket.
         /// </summary>
         private static java.net.ServerSocket ssock;
@@ -247,6 +247,8 @@ namespace com.zaldera.utils
                 }
                 catch (global::java.io.IOException)
                 {
+                    Verbosity.println(new global::java.lang.StringBuilder().append("(Verbosity) Falha ao tentar abrir porta: ").append(i).toString());
+                    return false;
                 }
             }
             else
@@ -263,7 +265,10 @@ namespace com.zaldera.utils
                 try
                 {
                     global::java.net.Socket socket = Verbosity.ssock.accept();
-                    Verbosity.clients.put(socket, new global::java.io.DataOutputStream(socket.getOutputStream()));
+                    lock (global::ikvm.@internal.ClassLiteral<Verbosity>.Value)
+                    {
+                        Verbosity.clients.put(socket, new global::java.io.DataOutputStream(socket.getOutputStream()));
+                    }
                     Verbosity.println(new global::java.lang.StringBuilder().append("Client connected. Total: ").append(Verbosity.clients.size()).toString());
                 }
                 catch (global::java.io.IOException)
@@ -279,6 +284,7 @@ namespace com.zaldera.utils
             catch (global::java.io.IOException)
             {
             }
+            Verbosity.ssock = null;
             return true;
         }
     }

@@ -16,8 +16,8 @@ namespace org.json.simple
 
         /// <summary>
         /// Splits on the whole delimiter with an ordinal match and keeps empty fields. For example,
-        /// "a, ,b," with "," gives "a", "", "b", "". An empty input gives one empty item, and a
-        /// null input or delimiter adds nothing.
+        /// "a, ,b," with "," gives "a", "", "b", "". An empty input gives one empty item, an empty
+        /// delimiter gives the whole input as one item, and a null input or delimiter adds nothing.
         /// </summary>
         public virtual void split(string str1, string str2, java.util.List l)
         {
@@ -31,7 +31,7 @@ namespace org.json.simple
             {
                 num2 = num;
                 num = str1.IndexOf(str2, num, StringComparison.Ordinal);
-                if (num == -1)
+                if (num == -1 || str2.Length == 0)
                 {
                     break;
                 }
