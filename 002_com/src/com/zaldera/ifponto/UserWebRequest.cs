@@ -284,7 +284,7 @@ namespace com.zaldera.ifponto
 				{
 					java.util.Map.Entry entry = (java.util.Map.Entry)it.next();
 					UserWebRequest userWebRequest = (UserWebRequest)entry.getValue();
-					org.json.simple.JSONArray users = (userWebRequest.GET == null) ? null : userWebRequest.getUsers();
+					org.json.simple.JSONArray users = userWebRequest.getUsers();
 					if (users == null)
 					{
 						continue;
@@ -368,6 +368,10 @@ namespace com.zaldera.ifponto
 		}
 		public virtual org.json.simple.JSONArray getUsers()
 		{
+			if (this.GET == null)
+			{
+				return null;
+			}
 			if (!this.GET.containsKey("users"))
 			{
 				this.state = UserWebRequest.State.online;

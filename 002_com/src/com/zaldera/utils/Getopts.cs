@@ -158,12 +158,15 @@ namespace com.zaldera.utils
             }
 			
 			int responseCode = hurlc.getResponseCode();
-			System.String entireResp = (responseCode == 200) ? getHTTPResponse(hurlc, delimiter) : null;
+			System.String entireResp = null;
 			
 			if (responseCode != 200)
 			{
 				v.verboseERROR("Falha ao tentar acessar: " + url + " (" + responseCode + ")");
-				entireResp = null;
+			}
+			else
+			{
+				entireResp = getHTTPResponse(hurlc, delimiter);
 			}
 			
 			hurlc.disconnect();
