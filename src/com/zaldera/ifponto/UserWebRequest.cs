@@ -68,9 +68,9 @@ namespace com.zaldera.ifponto
 						long begin = java.lang.System.currentTimeMillis();
 						UserWebRequest.onlineRequestSendImage();
 						long elapsed = java.lang.System.currentTimeMillis() - begin;
-						if (elapsed < 250)
+						if (elapsed < UserWebRequest.AnimationPeriod)
 						{
-							java.lang.Thread.sleep(250 - elapsed);
+							java.lang.Thread.sleep(UserWebRequest.AnimationPeriod - elapsed);
 						}
 						UserWebRequest.onlineRequestClean();
 					}
@@ -270,7 +270,7 @@ namespace com.zaldera.ifponto
 			while (it.hasNext())
 			{
 				java.util.Map.Entry entry = (java.util.Map.Entry)it.next();
-				this.verboseDEBUG((string)entry.getKey() + " = " + (string)entry.getValue());
+				this.verboseDEBUG(entry.getKey() + " = " + entry.getValue());
 			}
 		}
 		protected internal virtual int sendQueue()
@@ -312,7 +312,6 @@ namespace com.zaldera.ifponto
 			lock (ikvm.@internal.ClassLiteral<UserWebRequest>.Value)
 			{
 				int stateCount = UserWebRequest.State.values().Length;
-				int height = 250;
 				if (UserWebRequest.state_image != null)
 				{
 					return UserWebRequest.state_image.Length;
@@ -324,32 +323,32 @@ namespace com.zaldera.ifponto
 					new object[]
 					{
 						bufferedImage,
-						new java.awt.Point(0, 0 * height)
+						new java.awt.Point(0, 0 * UserWebRequest.state_image_height)
 					},
 					new object[]
 					{
 						bufferedImage,
-						new java.awt.Point(0, 1 * height)
+						new java.awt.Point(0, 1 * UserWebRequest.state_image_height)
 					},
 					new object[]
 					{
 						bufferedImage,
-						new java.awt.Point(0, 2 * height)
+						new java.awt.Point(0, 2 * UserWebRequest.state_image_height)
 					},
 					new object[]
 					{
 						bufferedImage,
-						new java.awt.Point(0, 3 * height)
+						new java.awt.Point(0, 3 * UserWebRequest.state_image_height)
 					},
 					new object[]
 					{
 						bufferedImage,
-						new java.awt.Point(0, 4 * height)
+						new java.awt.Point(0, 4 * UserWebRequest.state_image_height)
 					},
 					new object[]
 					{
 						bufferedImage,
-						new java.awt.Point(0, 0 * height)
+						new java.awt.Point(0, 0 * UserWebRequest.state_image_height)
 					}
 				};
 				if (UserWebRequest.state_image.Length < stateCount)
@@ -428,22 +427,22 @@ namespace com.zaldera.ifponto
 				this.verboseERROR(java.lang.Throwable.instancehelper_getMessage(ex));
 			}
 		}
-		public virtual void setState(UserWebRequest.State uwrs)
+		public virtual void setState(UserWebRequest.State state)
 		{
 			if (this.state == UserWebRequest.State.closed)
 			{
 				return;
 			}
-			this.state = uwrs;
+			this.state = state;
 		}
 		public virtual void sendImage()
 		{
-			int num = this.state.ordinal();
+			int ordinal = this.state.ordinal();
 			if (this.state == UserWebRequest.State.closed)
 			{
 				return;
 			}
-			if (num > 0 && num < UserWebRequest.State.done.ordinal())
+			if (ordinal > 0 && ordinal < UserWebRequest.State.done.ordinal())
 			{
 				return;
 			}
@@ -456,13 +455,11 @@ namespace com.zaldera.ifponto
 					this.state = UserWebRequest.State.closed;
 					return;
 				}
-				java.awt.image.BufferedImage bufferedImage = (java.awt.image.BufferedImage)UserWebRequest.state_image[num][0];
-				java.awt.Point point = (java.awt.Point)UserWebRequest.state_image[num][1];
-				int frames = bufferedImage.getWidth(null) / 250;
+				java.awt.image.BufferedImage bufferedImage = (java.awt.image.BufferedImage)UserWebRequest.state_image[ordinal][0];
+				java.awt.Point point = (java.awt.Point)UserWebRequest.state_image[ordinal][1];
+				int frames = bufferedImage.getWidth(null) / UserWebRequest.state_image_width;
 				int frame = this.state_ref++ % frames;
-				int x = point.x + frame * 250;
-				int height = 250;
-				int width = 250;
+				int x = point.x + frame * UserWebRequest.state_image_width;
 				if (frame != frames - 1 && this.state != UserWebRequest.State.online)
 				{
 					return;
@@ -473,8 +470,8 @@ namespace com.zaldera.ifponto
 				this.dos.writeBytes("--BoundaryString\r\n");
 				this.dos.writeBytes("Content-type: image/png\r\n");
 				this.dos.writeBytes("\r\n");
-				java.awt.image.BufferedImage subimage = bufferedImage.getSubimage(x, point.y, width, height);
-				javax.imageio.ImageIO.write((java.awt.image.RenderedImage)subimage, "png", (java.io.OutputStream)this.dos);
+				java.awt.image.BufferedImage subimage = bufferedImage.getSubimage(x, point.y, UserWebRequest.state_image_width, UserWebRequest.state_image_height);
+				javax.imageio.ImageIO.write(subimage, "png", this.dos);
 				this.dos.writeBytes("\r\n\r\n");
 				this.state = UserWebRequest.State.closed;
 			}
@@ -574,7 +571,7 @@ namespace com.zaldera.ifponto
 			}
 			return true;
 		}
-		public static UserWebRequest onlineRequestGetByNro(string str)
+		public static UserWebRequest onlineRequestGetByNro(string nro)
 		{
 			lock (ikvm.@internal.ClassLiteral<UserWebRequest>.Value)
 			{
@@ -585,7 +582,7 @@ namespace com.zaldera.ifponto
 					{
 						java.util.Map.Entry entry = (java.util.Map.Entry)it.next();
 						UserWebRequest userWebRequest = (UserWebRequest)entry.getValue();
-						if (!java.lang.String.instancehelper_equals(userWebRequest.nro, str) || userWebRequest.getState() != UserWebRequest.State.wait)
+						if (!java.lang.String.instancehelper_equals(userWebRequest.nro, nro) || userWebRequest.getState() != UserWebRequest.State.wait)
 						{
 							continue;
 						}
@@ -597,22 +594,22 @@ namespace com.zaldera.ifponto
 				return null;
 			}
 		}
-		public static void webServerRun(com.zaldera.utils.Verbosity v, int i)
+		public static void webServerRun(com.zaldera.utils.Verbosity v, int port)
 		{
 			int running = 1;
 			if (UserWebRequest.ssock != null)
 			{
 				return;
 			}
-			if (com.zaldera.utils.Verbosity.checkPort(i))
+			if (com.zaldera.utils.Verbosity.checkPort(port))
 			{
 				try
 				{
-					UserWebRequest.ssock = new java.net.ServerSocket(i);
+					UserWebRequest.ssock = new java.net.ServerSocket(port);
 				}
 				catch (java.io.IOException)
 				{
-					com.zaldera.utils.Verbosity.println("(UserWebRequest) Falha ao tentar abrir porta: " + i);
+					com.zaldera.utils.Verbosity.println("(UserWebRequest) Falha ao tentar abrir porta: " + port);
 					return;
 				}
 			}
@@ -628,7 +625,7 @@ namespace com.zaldera.ifponto
 			{
 				UserWebRequest.onlineRequest = new java.util.HashMap();
 			}
-			v.verboseINFO("(UserWebRequest) Server running on port: " + i);
+			v.verboseINFO("(UserWebRequest) Server running on port: " + port);
 			UserWebRequest.RequestMonitor monitor = new UserWebRequest.RequestMonitor();
 			new java.lang.Thread(monitor).start();
 			while (running != 0)

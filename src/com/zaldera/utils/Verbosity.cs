@@ -41,13 +41,13 @@ namespace com.zaldera.utils
             }
         }
 
-        private static int verboseAll(global::System.String b)
+        private static int verboseAll(global::System.String message)
         {
             // Locks the Java class object, so broadcasts from any instance run one at a time.
             lock (global::ikvm.@internal.ClassLiteral<Verbosity>.Value)
             {
-                bool flag = false;
-                int num = 0;
+                bool failed = false;
+                int count = 0;
                 if (clients == null)
                 {
                     return 0;
@@ -65,15 +65,15 @@ namespace com.zaldera.utils
                         // writeBytes keeps only the low byte of each char, so characters outside
                         // Latin-1 reach clients altered. Clients get CRLF line ends while the
                         // console gets "\n".
-                        dataOutputStream.writeBytes(b);
+                        dataOutputStream.writeBytes(message);
                         dataOutputStream.writeBytes("\r\n");
                         dataOutputStream.flush();
                     }
                     catch (global::java.io.IOException)
                     {
-                        flag = true;
+                        failed = true;
                     }
-                    if (flag)
+                    if (failed)
                     {
                         try
                         {
@@ -88,46 +88,46 @@ namespace com.zaldera.utils
                         catch (global::java.io.IOException)
                         {
                         }
-                        flag = false;
+                        failed = false;
                     }
-                    num++;
+                    count++;
                 }
-                return num;
+                return count;
             }
         }
 
         /// <summary>
         /// Builds "|&lt;runtime class name&gt;|&lt;id&gt;| &lt;message&gt;". For example, class a.B
         /// with id "x" and message "up" gives "|a.B|x| up". The console gets it only when the
-        /// instance level is at least d, but network clients get every message whatever the level.
+        /// instance level is at least level, but network clients get every message whatever the level.
         /// Returns the formatted length, newline not counted.
         /// </summary>
-        private int verbose_in(global::System.String b, int d)
+        private int verbose_in(global::System.String message, int level)
         {
             string name = this.getClass().getName();
-            string str = new global::java.lang.StringBuilder().append("|").append(name).append("|").append(id).append("| ").append(b).toString();
-            int length = str.Length;
-            if (verbosity >= d)
+            string line = new global::java.lang.StringBuilder().append("|").append(name).append("|").append(id).append("| ").append(message).toString();
+            int length = line.Length;
+            if (verbosity >= level)
             {
-                println(str);
+                println(line);
             }
-            verboseAll(str);
+            verboseAll(line);
             return length;
         }
 
         /// <summary>
         /// The port is opened and closed at once, so true only says it was free at that moment.
         /// </summary>
-        public static bool checkPort(int i)
+        public static bool checkPort(int port)
         {
             try
             {
-                global::java.net.ServerSocket serverSocket = new global::java.net.ServerSocket(i);
+                global::java.net.ServerSocket serverSocket = new global::java.net.ServerSocket(port);
                 serverSocket.close();
             }
             catch (global::java.io.IOException)
             {
-                Verbosity.println(new global::java.lang.StringBuilder().append("(Verbosity) Porta indisponivel: ").append(i).toString());
+                Verbosity.println(new global::java.lang.StringBuilder().append("(Verbosity) Porta indisponivel: ").append(port).toString());
                 return false;
             }
             return true;
@@ -138,16 +138,12 @@ namespace com.zaldera.utils
         /// </summary>
         public Verbosity()
         {
-            this.verbosity = 0;
-            this.id = "";
             this.verbosity = 4;
         }
 
-        public Verbosity(int i)
+        public Verbosity(int level)
         {
-            this.verbosity = 0;
-            this.id = "";
-            this.verbosity = i;
+            this.verbosity = level;
         }
 
         /// <summary>
@@ -189,9 +185,9 @@ namespace com.zaldera.utils
             return this.verbosity;
         }
 
-        public virtual void setLevel(int i)
+        public virtual void setLevel(int level)
         {
-            this.verbosity = i;
+            this.verbosity = level;
         }
 
         public virtual void setId(global::System.String str)
@@ -209,13 +205,13 @@ namespace com.zaldera.utils
             {
                 try
                 {
-                    global::java.io.File file;
-                    if (!(file = new global::java.io.File(str)).exists())
+                    global::java.io.File file = new global::java.io.File(str);
+                    if (!file.exists())
                     {
                         file.createNewFile();
                     }
-                    global::java.io.PrintStream printStream;
-                    global::java.lang.System.setOut((printStream = new global::java.io.PrintStream(new global::java.io.FileOutputStream(str, true))));
+                    global::java.io.PrintStream printStream = new global::java.io.PrintStream(new global::java.io.FileOutputStream(str, true));
+                    global::java.lang.System.setOut(printStream);
                     global::java.lang.System.setErr(printStream);
                     Verbosity.enableFileLog = true;
                 }
@@ -232,35 +228,35 @@ namespace com.zaldera.utils
         /// Blocks the calling thread in the accept loop until accept throws, so run it on its own
         /// thread. Each start replaces the client map with a new empty one.
         /// </summary>
-        public static bool serverRun(int i)
+        public static bool serverRun(int port)
         {
-            int num = 1;
+            int running = 1;
             if (Verbosity.ssock != null)
             {
                 return true;
             }
-            if (Verbosity.checkPort(i))
+            if (Verbosity.checkPort(port))
             {
                 try
                 {
-                    Verbosity.ssock = new global::java.net.ServerSocket(i);
+                    Verbosity.ssock = new global::java.net.ServerSocket(port);
                 }
                 catch (global::java.io.IOException)
                 {
-                    Verbosity.println(new global::java.lang.StringBuilder().append("(Verbosity) Falha ao tentar abrir porta: ").append(i).toString());
+                    Verbosity.println(new global::java.lang.StringBuilder().append("(Verbosity) Falha ao tentar abrir porta: ").append(port).toString());
                     return false;
                 }
             }
             else
             {
-                Verbosity.println(new global::java.lang.StringBuilder().append("(Verbosity) Falha ao tentar abrir porta: ").append(i).toString());
+                Verbosity.println(new global::java.lang.StringBuilder().append("(Verbosity) Falha ao tentar abrir porta: ").append(port).toString());
                 return false;
             }
             Verbosity.clients = new global::java.util.HashMap();
-            Verbosity.println(new global::java.lang.StringBuilder().append("(Verbosity) Server running on port: ").append(i).toString());
-            // num is only a loop flag. It is cleared when accept fails, which ends the loop and
+            Verbosity.println(new global::java.lang.StringBuilder().append("(Verbosity) Server running on port: ").append(port).toString());
+            // running is only a loop flag. It is cleared when accept fails, which ends the loop and
             // closes the server socket.
-            while (num != 0)
+            while (running != 0)
             {
                 try
                 {
@@ -274,7 +270,7 @@ namespace com.zaldera.utils
                 catch (global::java.io.IOException)
                 {
                     Verbosity.println("(Verbosity) Falha socket.");
-                    num = 0;
+                    running = 0;
                 }
             }
             try
