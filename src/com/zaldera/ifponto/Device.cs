@@ -77,42 +77,42 @@ namespace com.zaldera.ifponto
 			int batchsProcessados = 0;
 			// The loop ends only when getByNro returns null, so each batch is marked OK before the
 			// next lookup.
-			for (BatchRequest batchait = BatchRequest.getByNro("", "prebio_"); batchait != null; batchait = BatchRequest.getByNro("", "prebio_"))
+			for (BatchRequest batch = BatchRequest.getByNro("", "prebio_"); batch != null; batch = BatchRequest.getByNro("", "prebio_"))
 			{
-				verboseINFO(new StringBuilder().append(batchait.filename).append(" processando...").toString());
-				JSONArray jsonarrayCodErro = new JSONArray();
-				object[] aobject = new object[]
+				verboseINFO(new StringBuilder().append(batch.filename).append(" processando...").toString());
+				JSONArray jsonarrayBio = new JSONArray();
+				object[] args = new object[]
 				{
-					jsonarrayCodErro
+					jsonarrayBio
 				};
 				int[] counter = new int[]
 				{
 					0
 				};
-				Util.jsonIter(batchait.json, callBack, aobject, counter);
+				Util.jsonIter(batch.json, callBack, args, counter);
 				java.util.Date dateAux = new java.util.Date();
 				long timestamp = dateAux.getTime();
-				string[] options = new string[]
+				string[] folders = new string[]
 				{
 					"log",
 					"off"
 				};
-				for (int i = 0; i < options.Length; i++)
+				for (int i = 0; i < folders.Length; i++)
 				{
-					string st_option = options[i];
+					string folder = folders[i];
 					// Both log/ and off/ get a copy, except that log/ is skipped when the batch
 					// belongs to this clock itself.
-					if (!(batchait.nro.Equals(this.nro) && st_option.Equals("log")))
+					if (!(batch.nro.Equals(this.nro) && folder.Equals("log")))
 					{
-						string filename = new StringBuilder().append(st_option).append(java.io.File.separator).append("bio_").append(batchait.nro).append("_").append(timestamp).append(".json").toString();
+						string filename = new StringBuilder().append(folder).append(java.io.File.separator).append("bio_").append(batch.nro).append("_").append(timestamp).append(".json").toString();
 						// A batch that yielded no templates leaves no file.
-						if (jsonarrayCodErro.size() > 0)
+						if (jsonarrayBio.size() > 0)
 						{
-							Util.saveJSONArray(this, jsonarrayCodErro, filename);
+							Util.saveJSONArray(this, jsonarrayBio, filename);
 						}
 					}
 				}
-				batchait.state = BatchRequest.State.DONE;
+				batch.state = BatchRequest.State.DONE;
 				batchsProcessados++;
 			}
 			return 0;
@@ -249,7 +249,7 @@ namespace com.zaldera.ifponto
 			java.util.Date dateAux = new java.util.Date();
 			// Expected clock time in epoch seconds is host time shifted by timediff hours. For
 			// timediff -3 that is now - 10800.
-			long deviceTime = dateAux.getTime() / 1000L + (long)this.timediff * 3600L;
+			long deviceTime = dateAux.getTime() / 1000L + this.timediff * 3600L;
 			dateAux.setTime(deviceTime * 1000);
 			// Drift up to 2 s is tolerated. Beyond that the clock is set once and the expected
 			// time is logged.
@@ -259,7 +259,7 @@ namespace com.zaldera.ifponto
 				{
 					return false;
 				}
-				this.verboseINFO(new StringBuilder().append("Ajustada => ").append((object)dateAux).toString());
+				this.verboseINFO(new StringBuilder().append("Ajustada => ").append(dateAux).toString());
 			}
 			return true;
 		}
@@ -276,7 +276,7 @@ namespace com.zaldera.ifponto
 			int totalEventos;
 			do
 			{
-				java.lang.Thread.sleep((long)(this.internal_delay * 1000));
+				java.lang.Thread.sleep(this.internal_delay * 1000);
 				jsonarray = new JSONArray();
 				// The NSR is reloaded from the file on each pass, so the file, not the field, is
 				// the resume point.
@@ -428,7 +428,6 @@ namespace com.zaldera.ifponto
 		{
 			this.centralizador = false;
 			this.jbiousers = null;
-			this.config = null;
 			this.internal_delay = 2;
 			this.currentNSR = 0;
 			this.nativeptr = 0L;
@@ -607,7 +606,7 @@ namespace com.zaldera.ifponto
 			{
 				try
 				{
-					java.lang.Thread.sleep((long)(this.internal_delay * 1000));
+					java.lang.Thread.sleep(this.internal_delay * 1000);
 					this.getInfo(this.config);
 					if (this.getEventsLoop() < 0)
 					{
@@ -639,7 +638,7 @@ namespace com.zaldera.ifponto
 				}
 				try
 				{
-					java.lang.Thread.sleep((long)(this.internal_delay * 1000));
+					java.lang.Thread.sleep(this.internal_delay * 1000);
 					// Prebio runs before the batch push.
 					if (this.centralizador)
 					{
@@ -652,7 +651,7 @@ namespace com.zaldera.ifponto
 					{
 						break;
 					}
-					java.lang.Thread.sleep((long)(endIterDelay * 1000));
+					java.lang.Thread.sleep(endIterDelay * 1000);
 				}
 				catch (java.lang.InterruptedException)
 				{
@@ -882,8 +881,7 @@ namespace com.zaldera.ifponto
 
 			public int perform(Device device, JSONArray jsonarray_users, JSONArray jsonarray_result, object[] args)
 			{
-				int num = device.sendBio(jsonarray_users, jsonarray_result);
-				return num;
+				return device.sendBio(jsonarray_users, jsonarray_result);
 			}
 		}
 
@@ -937,8 +935,8 @@ namespace com.zaldera.ifponto
 			{
 				JSONArray jsonarray = new JSONArray();
 				jsonarray.add(jsonobject);
-				int num = this.device.getBio(jsonarray);
-				if (num < 1)
+				int total = this.device.getBio(jsonarray);
+				if (total < 1)
 				{
 					return -1;
 				}

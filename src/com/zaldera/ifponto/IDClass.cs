@@ -98,7 +98,7 @@ namespace com.zaldera.ifponto
 		/// </summary>
 		public override bool setTime(int diff)
 		{
-			long seconds = new java.util.Date().getTime() / 1000L + (long)diff * 3600L;
+			long seconds = new java.util.Date().getTime() / 1000L + diff * 3600L;
 			JSONObject body = new JSONObject();
 			body.put("time", java.lang.Long.valueOf(seconds));
 			if (this.request("time", "", body.toJSONString()) == null)
