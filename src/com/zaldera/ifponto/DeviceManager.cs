@@ -14,49 +14,47 @@ namespace com.zaldera.ifponto
 
         public virtual int performConfig(string filename, org.json.simple.JSONArray jsona)
         {
-            org.json.simple.parser.JSONParser jSONParser = new org.json.simple.parser.JSONParser();
+            org.json.simple.parser.JSONParser parser = new org.json.simple.parser.JSONParser();
             try
             {
                 java.io.FileReader fileReader = new java.io.FileReader(filename);
-                JSONObject jSONObject;
+                JSONObject readerConfig;
                 try
                 {
-                    jSONObject = (JSONObject)jSONParser.parse(fileReader);
+                    readerConfig = (JSONObject)parser.parse(fileReader);
                 }
                 finally
                 {
                     fileReader.close();
                 }
-                JSONObject jSONObject2 = jSONObject;
-                if (!jSONObject2.containsKey("nro"))
+                if (!readerConfig.containsKey("nro"))
                 {
                     // A config file without "nro" is silently skipped.
                     return 0;
                 }
-                string text = java.lang.Object.instancehelper_toString(jSONObject2.get("nro"));
+                string nro = java.lang.Object.instancehelper_toString(readerConfig.get("nro"));
                 string configValue = getConfigValue("READERS");
                 // An empty READERS setting accepts every reader. Otherwise only readers whose
                 // number exactly matches one comma-separated entry are started; no spaces are
                 // trimmed.
                 if (java.lang.String.instancehelper_length(configValue) <= 0)
                 {
-                    jsona.add(jSONObject2);
+                    jsona.add(readerConfig);
                 }
                 else
                 {
-                    string[] array = java.lang.String.instancehelper_split(configValue, ",");
-                    int num = array.Length;
-                    for (int i = 0; i < num; i++)
+                    string[] readers = java.lang.String.instancehelper_split(configValue, ",");
+                    for (int i = 0; i < readers.Length; i++)
                     {
-                        string b = array[i];
-                        if (!java.lang.String.instancehelper_equals(text, b))
+                        string reader = readers[i];
+                        if (!java.lang.String.instancehelper_equals(nro, reader))
                         {
                             continue;
                         }
-                        jsona.add(jSONObject2);
+                        jsona.add(readerConfig);
                         return 0;
                     }
-                    verboseDEBUG(new java.lang.StringBuilder().append("Ignora leitor: ").append(text).toString());
+                    verboseDEBUG(new java.lang.StringBuilder().append("Ignora leitor: ").append(nro).toString());
                 }
                 return 0;
             }
@@ -69,7 +67,7 @@ namespace com.zaldera.ifponto
             }
         }
 
-        private DeviceManager(int b): base(b)
+        private DeviceManager(int level): base(level)
         {
         }
 
@@ -80,25 +78,25 @@ namespace com.zaldera.ifponto
 
         public virtual bool isAlive(org.json.simple.JSONObject jsono)
         {
-            int num = java.lang.Thread.activeCount();
+            int count = java.lang.Thread.activeCount();
             // Ten extra slots cover threads started between activeCount and enumerate. Threads
             // beyond the array are not listed.
-            java.lang.Thread[] array = new java.lang.Thread[num + 10];
-            int num2 = java.lang.Thread.enumerate(array);
-            object obj = jsono.get("nro");
-            if (obj == null)
+            java.lang.Thread[] threads = new java.lang.Thread[count + 10];
+            int listed = java.lang.Thread.enumerate(threads);
+            object nro = jsono.get("nro");
+            if (nro == null)
             {
                 // Reporting an entry without "nro" as alive stops any worker from being started
                 // for it.
                 verboseWARN("JSON invalido: campo 'nro' nao encontrado.");
                 return true;
             }
-            for (int i = 0; i < num2; i++)
+            for (int i = 0; i < listed; i++)
             {
-                java.lang.Thread value = array[i];
+                java.lang.Thread thread = threads[i];
                 // Worker threads are named after the reader number at start, so a live thread with
                 // that name means the reader is already running.
-                if (java.lang.String.instancehelper_equals(value.getName(), java.lang.Object.instancehelper_toString(obj)))
+                if (java.lang.String.instancehelper_equals(thread.getName(), java.lang.Object.instancehelper_toString(nro)))
                 {
                     return true;
                 }
@@ -111,7 +109,7 @@ namespace com.zaldera.ifponto
             return Getopts.getIntValue(config, key);
         }
 
-        public static DeviceManager getInstance(IfaceDevice id, int i, java.util.HashMap hm)
+        public static DeviceManager getInstance(IfaceDevice launcher, int level, java.util.HashMap hm)
         {
             if (hm == null)
             {
@@ -121,17 +119,17 @@ namespace com.zaldera.ifponto
             // level.
             if (DeviceManager.dm == null)
             {
-                DeviceManager.dm = new DeviceManager(i);
+                DeviceManager.dm = new DeviceManager(level);
             }
-            DeviceManager.deviceLauncher = id;
+            DeviceManager.deviceLauncher = launcher;
             config = hm;
-            DeviceManager.dm.setLevel(i);
+            DeviceManager.dm.setLevel(level);
             return DeviceManager.dm;
         }
 
         public virtual void run()
         {
-            org.json.simple.parser.JSONParser jSONParser = new org.json.simple.parser.JSONParser();
+            org.json.simple.parser.JSONParser parser = new org.json.simple.parser.JSONParser();
             while (true)
             {
                 if (deviceLauncher == null)
@@ -142,39 +140,38 @@ namespace com.zaldera.ifponto
                 try
                 {
                     FiledirIter filedirIter = new FiledirIter("log");
-                    JSONArray jSONArray = new JSONArray();
-                    FilePerformer p = new FilePerformer(this);
+                    JSONArray readers = new JSONArray();
+                    FilePerformer performer = new FilePerformer(this);
                     // Each scan rebuilds the reader list, queues batch files and then purges
                     // finished or failed requests before any workers are started.
-                    filedirIter.perform(p, "", ".json", jSONArray);
+                    filedirIter.perform(performer, "", ".json", readers);
                     BatchRequest.clean();
-                    for (java.util.Iterator iterator = jSONArray.iterator(); iterator.hasNext();)
+                    for (java.util.Iterator iterator = readers.iterator(); iterator.hasNext();)
                     {
-                        org.json.simple.JSONObject j = (org.json.simple.JSONObject)iterator.next();
-                        if (isAlive(j))
+                        org.json.simple.JSONObject reader = (org.json.simple.JSONObject)iterator.next();
+                        if (isAlive(reader))
                         {
                             continue;
                         }
                         for (java.util.Iterator iterator2 = config.entrySet().iterator(); iterator2.hasNext();)
                         {
-                            java.util.Map.Entry entry2 = (java.util.Map.Entry)iterator2.next();
+                            java.util.Map.Entry entry = (java.util.Map.Entry)iterator2.next();
                             // Global settings are copied into each reader entry and overwrite keys
                             // of the same name from the reader file.
-                            j.put(entry2.getKey(), entry2.getValue());
+                            reader.put(entry.getKey(), entry.getValue());
                         }
-                        j.put("verbosity", java.lang.Integer.valueOf(DeviceManager.dm.getLevel()));
+                        reader.put("verbosity", java.lang.Integer.valueOf(DeviceManager.dm.getLevel()));
                         // The entry is reparsed from its text so that each device gets its own
                         // copy, not shared with this loop.
-                        org.json.simple.JSONObject obj = (org.json.simple.JSONObject)jSONParser.parse(j.toString());
-                        verboseDEBUG(obj.toString());
-                        Device device = DeviceManager.deviceLauncher.getNewDevice(obj);
-                        Device device2 = device;
-                        if (device2 == null)
+                        org.json.simple.JSONObject readerConfig = (org.json.simple.JSONObject)parser.parse(reader.toString());
+                        verboseDEBUG(readerConfig.toString());
+                        Device device = DeviceManager.deviceLauncher.getNewDevice(readerConfig);
+                        if (device == null)
                         {
                             continue;
                         }
-                        dm.verboseDEBUG(new java.lang.StringBuilder().append("Start: ").append(device2.getNro()).toString());
-                        java.lang.Thread thread = new java.lang.Thread((java.lang.Runnable)device, device2.getNro());
+                        dm.verboseDEBUG(new java.lang.StringBuilder().append("Start: ").append(device.getNro()).toString());
+                        java.lang.Thread thread = new java.lang.Thread(device, device.getNro());
                         thread.start();
                     }
                     // Rescans every 30 seconds. An interrupt ends the manager, while a parse error
@@ -182,14 +179,14 @@ namespace com.zaldera.ifponto
                     java.lang.Thread.sleep(30000L);
                     continue;
                 }
-                catch (java.lang.InterruptedException throwable)
+                catch (java.lang.InterruptedException ex)
                 {
-                    verboseFATAL(new java.lang.StringBuilder().append("thread fail: ").append(java.lang.Throwable.instancehelper_getMessage(throwable)).toString());
+                    verboseFATAL(new java.lang.StringBuilder().append("thread fail: ").append(java.lang.Throwable.instancehelper_getMessage(ex)).toString());
                     break;
                 }
-                catch (ParseException t4)
+                catch (ParseException ex)
                 {
-                    verboseFATAL(java.lang.Throwable.instancehelper_getMessage(t4));
+                    verboseFATAL(java.lang.Throwable.instancehelper_getMessage(ex));
                 }
             }
         }
@@ -198,15 +195,15 @@ namespace com.zaldera.ifponto
         {
             internal DeviceManager manager;
 
-            internal FilePerformer(DeviceManager obj)
+            internal FilePerformer(DeviceManager manager)
             {
-                manager = obj;
+                this.manager = manager;
             }
 
             public virtual int filePerform(string filename, object obj)
             {
-                org.json.simple.JSONArray size = (org.json.simple.JSONArray)obj;
-                string[] array = new string[3]
+                org.json.simple.JSONArray readers = (org.json.simple.JSONArray)obj;
+                string[] prefixes = new string[3]
                 {
                     "list_",
                     "bio_",
@@ -216,16 +213,14 @@ namespace com.zaldera.ifponto
                 // not taken.
                 if (java.lang.String.instancehelper_indexOf(filename, "config_") > 0)
                 {
-                    manager.performConfig(filename, size);
+                    manager.performConfig(filename, readers);
                 }
-                string[] array2 = array;
-                int num = array2.Length;
                 // A name matching more than one prefix is offered more than once; put returns the
                 // existing request, so it is queued only once.
-                for (int i = 0; i < num; i++)
+                for (int i = 0; i < prefixes.Length; i++)
                 {
-                    string index = array2[i];
-                    if (java.lang.String.instancehelper_indexOf(filename, index) > 0)
+                    string prefix = prefixes[i];
+                    if (java.lang.String.instancehelper_indexOf(filename, prefix) > 0)
                     {
                         BatchRequest.put(manager, filename);
                     }
