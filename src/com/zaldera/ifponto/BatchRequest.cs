@@ -22,42 +22,40 @@ namespace com.zaldera.ifponto
 
         public static void cleanASCII(org.json.simple.JSONArray jsona)
         {
-            BatchRequest.AsciiCleaner t = new BatchRequest.AsciiCleaner();
-            com.zaldera.utils.Util.jsonIter(jsona, t, null, null);
+            BatchRequest.AsciiCleaner cleaner = new BatchRequest.AsciiCleaner();
+            com.zaldera.utils.Util.jsonIter(jsona, cleaner, null, null);
         }
 
         /// <summary>
         /// Picks the person's badge number from the "nro_cartao" card list and stores it as
         /// "cracha".
         /// </summary>
-        private static void addCracha(org.json.simple.JSONObject b)
+        private static void addCracha(org.json.simple.JSONObject person)
         {
-            JSONArray jSONArray = (JSONArray)b.get("nro_cartao");
-            string text = "0";
-            for (java.util.Iterator iterator = jSONArray.iterator(); iterator.hasNext();)
+            JSONArray cards = (JSONArray)person.get("nro_cartao");
+            string cracha = "0";
+            for (java.util.Iterator iterator = cards.iterator(); iterator.hasNext();)
             {
-                JSONObject jSONObject = (JSONObject)iterator.next();
-                JSONObject jSONObject2 = jSONObject;
+                JSONObject card = (JSONObject)iterator.next();
                 // A card counts as active unless its "ativo" field is present and reads "0"; a
                 // card with no "ativo" field is taken as active.
-                if (!jSONObject2.containsKey("ativo") || !java.lang.String.instancehelper_equals(java.lang.Object.instancehelper_toString(jSONObject2.get("ativo")), "0"))
+                if (!card.containsKey("ativo") || !java.lang.String.instancehelper_equals(java.lang.Object.instancehelper_toString(card.get("ativo")), "0"))
                 {
-                    JSONObject jSONObject3 = jSONObject;
-                    if (jSONObject3.containsKey("nro"))
+                    if (card.containsKey("nro"))
                     {
                         // The first active card that has a "nro" wins, and later cards are not
                         // examined. With no such card, the badge stays "0".
-                        text = java.lang.Object.instancehelper_toString(jSONObject3.get("nro"));
+                        cracha = java.lang.Object.instancehelper_toString(card.get("nro"));
                         break;
                     }
                 }
             }
             // "cracha" is always written, so every person entry that carries "nro_cartao" ends up
             // with a badge, even when the card list holds no active card.
-            b.put("cracha", (object)text);
+            person.put("cracha", cracha);
         }
 
-        private static BatchRequest getByFilename(string b)
+        private static BatchRequest getByFilename(string filename)
         {
             // The same class lock is taken as in put and clean, so the lookup never sees the map
             // while it is being changed.
@@ -70,7 +68,7 @@ namespace com.zaldera.ifponto
                 for (java.util.Iterator iterator = BatchRequest.listQueue.entrySet().iterator(); iterator.hasNext();)
                 {
                     java.util.Map.Entry entry = (java.util.Map.Entry)iterator.next();
-                    if (java.lang.String.instancehelper_equals((string)entry.getKey(), b))
+                    if (java.lang.String.instancehelper_equals((string)entry.getKey(), filename))
                     {
                         return (BatchRequest)entry.getValue();
                     }
@@ -79,20 +77,17 @@ namespace com.zaldera.ifponto
             }
         }
 
-        public BatchRequest(string str, org.json.simple.JSONArray jsona)
+        public BatchRequest(string filename, org.json.simple.JSONArray jsona)
         {
-            filename = "";
-            json = null;
-            nro = "";
             start = 0L;
             state = State.WAITING;
             // The file name is split on "_" into at most five parts, and the second part becomes
             // the reader number. For example, "x_12_list_a.json" gives nro "12". A name without
             // "_" has no second part and makes the index fail.
-            string[] array = java.lang.String.instancehelper_split(str, "_", 5);
-            filename = str;
+            string[] parts = java.lang.String.instancehelper_split(filename, "_", 5);
+            this.filename = filename;
             json = jsona;
-            nro = array[1];
+            nro = parts[1];
             // The queue is created lazily by the first request. That is why the static helpers
             // treat a null queue as empty.
             if (BatchRequest.listQueue == null)
@@ -105,7 +100,7 @@ namespace com.zaldera.ifponto
         {
             lock (ClassLiteral<BatchRequest>.Value)
             {
-                int num = 0;
+                int count = 0;
                 if (BatchRequest.listQueue == null)
                 {
                     return 0;
@@ -113,45 +108,43 @@ namespace com.zaldera.ifponto
                 // Keys are collected first and removed after the loop, because removing during the
                 // entry-set iteration would break the iterator. The array is sized to the queue,
                 // which bounds how many keys can be collected.
-                string[] array = new string[BatchRequest.listQueue.size()];
+                string[] keys = new string[BatchRequest.listQueue.size()];
                 for (java.util.Iterator iterator = BatchRequest.listQueue.entrySet().iterator(); iterator.hasNext();)
                 {
                     java.util.Map.Entry entry = (java.util.Map.Entry)iterator.next();
-                    BatchRequest batchRequest = (BatchRequest)entry.getValue();
-                    BatchRequest batchRequest2 = batchRequest;
-                    if (batchRequest2.state == State.DONE)
+                    BatchRequest request = (BatchRequest)entry.getValue();
+                    if (request.state == State.DONE)
                     {
-                        string text = (string)entry.getKey();
-                        batchRequest2.verboseINFO(new java.lang.StringBuilder().append(text).append(" processado.").toString());
-                        java.io.File file = new java.io.File(text);
-                        java.io.File file2 = file;
+                        string filename = (string)entry.getKey();
+                        request.verboseINFO(new java.lang.StringBuilder().append(filename).append(" processado.").toString());
+                        java.io.File file = new java.io.File(filename);
                         // A finished file is dropped from the queue even when deletion fails, so
                         // it is queued again on the next scan.
-                        if (file2.delete())
+                        if (file.delete())
                         {
-                            batchRequest2.verboseINFO(new java.lang.StringBuilder().append(text).append(" removido.").toString());
+                            request.verboseINFO(new java.lang.StringBuilder().append(filename).append(" removido.").toString());
                         }
                         else
                         {
-                            batchRequest2.verboseERROR(new java.lang.StringBuilder().append("Falha ao tentar remover: ").append(text).toString());
+                            request.verboseERROR(new java.lang.StringBuilder().append("Falha ao tentar remover: ").append(filename).toString());
                         }
-                        array[num] = text;
-                        num = num + 1;
+                        keys[count] = filename;
+                        count = count + 1;
                     }
-                    else if (batchRequest2.state == State.FAIL)
+                    else if (request.state == State.FAIL)
                     {
                         // Failed requests leave the queue but their file stays on disk, so the
                         // next scan loads them again.
-                        array[num] = (string)entry.getKey();
-                        num = num + 1;
-                        batchRequest2.verboseERROR(new java.lang.StringBuilder().append("Falha ao tentar processar: '").append(array[num - 1]).append("'.").toString());
+                        keys[count] = (string)entry.getKey();
+                        count = count + 1;
+                        request.verboseERROR(new java.lang.StringBuilder().append("Falha ao tentar processar: '").append(keys[count - 1]).append("'.").toString());
                     }
                 }
-                for (int i = 0; i < num; i++)
+                for (int i = 0; i < count; i++)
                 {
-                    BatchRequest.listQueue.remove(array[i]);
+                    BatchRequest.listQueue.remove(keys[i]);
                 }
-                if (num > 0)
+                if (count > 0)
                 {
                     println(new java.lang.StringBuilder().append("BatchRequest| Arquivos em espera: ").append(BatchRequest.listQueue.size()).toString());
                 }
@@ -161,34 +154,34 @@ namespace com.zaldera.ifponto
             }
         }
 
-        public static BatchRequest put(com.zaldera.utils.Verbosity v, string str)
+        public static BatchRequest put(com.zaldera.utils.Verbosity v, string filename)
         {
             lock (ClassLiteral<BatchRequest>.Value)
             {
                 // Files already queued are returned as they are, so rescanning the folder every
                 // cycle does not reload or reset a request that is in progress.
-                BatchRequest byFilename = getByFilename(str);
-                if (byFilename != null)
+                BatchRequest request = getByFilename(filename);
+                if (request != null)
                 {
-                    return byFilename;
+                    return request;
                 }
-                org.json.simple.JSONArray jSONArray = com.zaldera.utils.Util.loadJSONArrayFile(v, str);
+                org.json.simple.JSONArray json = com.zaldera.utils.Util.loadJSONArrayFile(v, filename);
                 // A file that cannot be loaded is not queued. It is tried again on the next folder
                 // scan.
-                if (jSONArray == null)
+                if (json == null)
                 {
                     return null;
                 }
                 // Names and badges are normalised once, before the request becomes visible to
                 // workers.
-                cleanASCII(jSONArray);
-                byFilename = new BatchRequest(str, jSONArray);
-                BatchRequest.listQueue.put(str, byFilename);
-                return byFilename;
+                cleanASCII(json);
+                request = new BatchRequest(filename, json);
+                BatchRequest.listQueue.put(filename, request);
+                return request;
             }
         }
 
-        public static BatchRequest getByNro(string str1, string str2)
+        public static BatchRequest getByNro(string nro, string prefix)
         {
             lock (ClassLiteral<BatchRequest>.Value)
             {
@@ -199,23 +192,22 @@ namespace com.zaldera.ifponto
                 for (java.util.Iterator iterator = BatchRequest.listQueue.entrySet().iterator(); iterator.hasNext();)
                 {
                     java.util.Map.Entry entry = (java.util.Map.Entry)iterator.next();
-                    BatchRequest batchRequest = (BatchRequest)entry.getValue();
-                    BatchRequest batchRequest2 = batchRequest;
+                    BatchRequest request = (BatchRequest)entry.getValue();
                     // Only waiting requests are considered. An empty reader number matches any
                     // reader; otherwise the reader number must match exactly.
-                    if (batchRequest2.state != State.WAITING || (!java.lang.String.instancehelper_equals(str1, "") && !java.lang.String.instancehelper_equals(batchRequest2.nro, str1)))
+                    if (request.state != State.WAITING || (!java.lang.String.instancehelper_equals(nro, "") && !java.lang.String.instancehelper_equals(request.nro, nro)))
                     {
                         continue;
                     }
 
                     // The name fragment must occur after the first character of the file name,
                     // because position 0 does not count.
-                    if (java.lang.String.instancehelper_indexOf(batchRequest2.filename, str2) > 0)
+                    if (java.lang.String.instancehelper_indexOf(request.filename, prefix) > 0)
                     {
                         // The state is switched while the class lock is held, so two callers
                         // cannot claim the same file.
-                        batchRequest2.state = State.PROCESSING;
-                        return batchRequest2;
+                        request.state = State.PROCESSING;
+                        return request;
                     }
                 }
                 return null;
@@ -241,8 +233,8 @@ namespace com.zaldera.ifponto
 
             private static State[] allValues;
 
-            private State(string str1, int i)
-                : base(str1, i)
+            private State(string name, int ordinal)
+                : base(name, ordinal)
             {
             }
 
@@ -291,9 +283,9 @@ namespace com.zaldera.ifponto
                 return (State[])allValues.Clone();
             }
 
-            public static State valueOf(string obj)
+            public static State valueOf(string name)
             {
-                return (State)java.lang.Enum.valueOf(ClassLiteral<State>.Value, obj);
+                return (State)java.lang.Enum.valueOf(ClassLiteral<State>.Value, name);
             }
 
             static State()
@@ -324,24 +316,24 @@ namespace com.zaldera.ifponto
             {
             }
 
-            public int perform(org.json.simple.JSONObject b, object[] array, int[] array2)
+            public int perform(org.json.simple.JSONObject person, object[] args, int[] aux)
             {
-                if (b.containsKey("nome") && b.get("nome") != null)
+                if (person.containsKey("nome") && person.get("nome") != null)
                 {
-                    string original = java.lang.Object.instancehelper_toString(b.get("nome"));
+                    string original = java.lang.Object.instancehelper_toString(person.get("nome"));
                     // Drops every non-ASCII character, every tab and each pair of spaces. For
                     // example, "José  Silva" becomes "JosSilva"; a run of three spaces leaves one.
-                    b.put("nome", java.lang.String.instancehelper_replaceAll(original, "([^\\p{ASCII}]|\t|(  ))", ""));
+                    person.put("nome", java.lang.String.instancehelper_replaceAll(original, "([^\\p{ASCII}]|\t|(  ))", ""));
                 }
                 else
                 {
                     // A missing or null name becomes an empty string, so later readers of "nome"
                     // never see null.
-                    b.put("nome", "");
+                    person.put("nome", "");
                 }
-                if (b.containsKey("nro_cartao"))
+                if (person.containsKey("nro_cartao"))
                 {
-                    addCracha(b);
+                    addCracha(person);
                 }
                 return 0;
             }
