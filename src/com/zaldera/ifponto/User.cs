@@ -17,12 +17,12 @@ namespace com.zaldera.ifponto
     public class User : Object, java.io.Serializable.__Interface, ISerializable
     {
         // Files saved earlier can only be read back while this value stays the same.
-        private const long serialVersionUID = (long) 1L;
+        private const long serialVersionUID = 1L;
 
         [global::System.Security.SecurityCritical, HideFromJava]
         protected virtual void GetObjectData(SerializationInfo info, StreamingContext context)
         {
-            ikvm.@internal.Serialization.writeObject((object) this, info);
+            ikvm.@internal.Serialization.writeObject(this, info);
         }
 
         void ISerializable.GetObjectData(SerializationInfo info, StreamingContext context)
@@ -33,7 +33,7 @@ namespace com.zaldera.ifponto
         [HideFromJava]
         protected User(SerializationInfo info, StreamingContext context)
         {
-            ikvm.@internal.Serialization.readObject((object) this, info);
+            ikvm.@internal.Serialization.readObject(this, info);
         }
 
         public User next;
@@ -185,33 +185,33 @@ namespace com.zaldera.ifponto
             {
                 return this;
             }
-            User thisNode = this;
+            User node = this;
             // The new card is lower than the head, so it becomes the new head. For example,
             // inserting 3 into 5,9 gives 3,5,9.
-            if (thisNode.rfid > u.rfid)
+            if (node.rfid > u.rfid)
             {
-                u.next = thisNode;
+                u.next = node;
                 return u;
             }
             // The same card as the head replaces the whole head node. Its nro and dtupdate come
             // from the new object, not the old node.
-            if (thisNode.rfid == u.rfid)
+            if (node.rfid == u.rfid)
             {
-                u.next = thisNode.next;
+                u.next = node.next;
                 return u;
             }
-            User prev = thisNode;
-            for (User n = thisNode.next; n != null; n = n.next)
+            User head = node;
+            for (User n = node.next; n != null; n = n.next)
             {
                 // This stops at the first node whose card is not lower than the new one, which
                 // keeps the list in ascending order. For example, inserting 7 into 5,9 splices it
                 // between 5 and 9 to give 5,7,9.
                 if (u.rfid <= n.rfid)
                 {
-                    if (thisNode.rfid == u.rfid)
+                    if (node.rfid == u.rfid)
                     {
-                        thisNode.json = u.json;
-                        thisNode.id = u.id;
+                        node.json = u.json;
+                        node.id = u.id;
                     }
                     else if (n.rfid == u.rfid)
                     {
@@ -221,16 +221,16 @@ namespace com.zaldera.ifponto
                     }
                     else
                     {
-                        thisNode.next = u;
+                        node.next = u;
                         u.next = n;
                     }
-                    return prev;
+                    return head;
                 }
-                thisNode = n;
+                node = n;
             }
             // The new card is higher than every card in the list, so it is appended at the tail.
-            thisNode.next = u;
-            return prev;
+            node.next = u;
+            return head;
         }
 
         [ThrowsAttribute(new string[] {"java.lang.ClassNotFoundException"}), MethodImpl(MethodImplOptions.NoInlining), LineNumberTable(new byte[] { 
@@ -299,8 +299,7 @@ namespace com.zaldera.ifponto
                 {
                     throw;
                 }
-                Exception e = ex;
-                dev.verboseERROR(e.getMessage());
+                dev.verboseERROR(ex.getMessage());
                 dev.verboseERROR("Falha ao tentar montar URL ONLINE.");
                 return null;
             }
@@ -354,7 +353,7 @@ namespace com.zaldera.ifponto
         }), MethodImpl(MethodImplOptions.NoInlining)]
         public static User getUserList(JSONArray jsona)
         {
-            User thisNode = null;
+            User head = null;
             // A null array gives a null list. An array with no "rfid" entries also gives null.
             if (jsona == null)
             {
@@ -371,16 +370,16 @@ namespace com.zaldera.ifponto
                 // The first object that has an "rfid" key becomes the head through the
                 // constructor, even if its card parses to 0. Later objects go through insert,
                 // which drops a card of 0.
-                if (thisNode == null)
+                if (head == null)
                 {
-                    thisNode = new User(obj);
+                    head = new User(obj);
                 }
                 else
                 {
-                    thisNode = thisNode.insert(obj);
+                    head = head.insert(obj);
                 }
             }
-            return thisNode;
+            return head;
         }
 
         [LineNumberTable(new byte[] {
@@ -401,34 +400,32 @@ namespace com.zaldera.ifponto
         })]
         public virtual User remove(int _rfid)
         {
-            User thisNode = this;
+            User node = this;
             // The list is ascending, so a card lower than the head cannot be in it, and the list
             // is returned unchanged.
-            if (thisNode.rfid > _rfid)
+            if (node.rfid > _rfid)
             {
                 return this;
             }
-            User prev;
             // Removing the head returns the second node as the new head. It is null when the list
             // had only one holder.
-            if (thisNode.rfid == _rfid)
+            if (node.rfid == _rfid)
             {
-                prev = thisNode.next;
-                return prev;
+                return node.next;
             }
-            prev = thisNode;
-            for (User n = thisNode.next; n != null; n = n.next)
+            User head = node;
+            for (User n = node.next; n != null; n = n.next)
             {
                 // For example, removing 5 from 3,5,8 unlinks it to give 3,8. A card that is absent
                 // leaves the list as it was. The head is always returned.
                 if (n.rfid == _rfid)
                 {
-                    thisNode.next = n.next;
+                    node.next = n.next;
                     break;
                 }
-                thisNode = n;
+                node = n;
             }
-            return prev;
+            return head;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining), ThrowsAttribute(new string[] {"java.io.IOException"}), LineNumberTable(new byte[] {
@@ -456,11 +453,11 @@ namespace com.zaldera.ifponto
         [MethodImpl(MethodImplOptions.NoInlining), LineNumberTable(new byte[] {
             160, 178, 130, 101, 110, 7, 201
         })]
-        public virtual JSONObject getUserByNro(string _str)
+        public virtual JSONObject getUserByNro(string _nro)
         {
             for (User aux = this; aux != null; aux = aux.next)
             {
-                if (String.instancehelper_equals(aux.nro, _str))
+                if (String.instancehelper_equals(aux.nro, _nro))
                 {
                     return aux.json;
                 }
@@ -485,13 +482,8 @@ namespace com.zaldera.ifponto
                 }
                 json = users.getUserByRfid(_rfid);
             }
-            catch (ClassNotFoundException exception)
+            catch (ClassNotFoundException e)
             {
-                ClassNotFoundException e = ByteCodeHelper.MapException<ClassNotFoundException>(exception, ByteCodeHelper.MapFlags.NoRemapping);
-                if (e == null)
-                {
-                    throw;
-                }
                 _device.verboseWARN(e.getMessage());
             }
             return json;
@@ -508,13 +500,8 @@ namespace com.zaldera.ifponto
             {
                 users = User.load(_device);
             }
-            catch (ClassNotFoundException exception)
+            catch (ClassNotFoundException e)
             {
-                ClassNotFoundException e = ByteCodeHelper.MapException<ClassNotFoundException>(exception, ByteCodeHelper.MapFlags.NoRemapping);
-                if (e == null)
-                {
-                    throw;
-                }
                 _device.verboseWARN(e.getMessage());
                 return null;
             }
@@ -529,12 +516,12 @@ namespace com.zaldera.ifponto
                     // Integer value never matches, and json-simple stores whole numbers as Long.
                     if (_value is string)
                     {
-                        if (((json.get(_key) is string) && Object.instancehelper_equals(_value, (string) json.get(_key))))
+                        if (((json.get(_key) is string) && Object.instancehelper_equals(_value, json.get(_key))))
                         {
                             return json;
                         }
                     }
-                    else if (((_value is Long) && (json.get(_key) is Long)) && Object.instancehelper_equals(_value, (Long) json.get(_key)))
+                    else if (((_value is Long) && (json.get(_key) is Long)) && Object.instancehelper_equals(_value, json.get(_key)))
                     {
                         return json;
                     }
@@ -594,20 +581,17 @@ namespace com.zaldera.ifponto
                 string url = getOnlineUrl(dev);
                 return httpOnline(dev, url, post);
             }
-            catch (org.json.simple.parser.ParseException exception)
+            catch (org.json.simple.parser.ParseException e)
             {
-                org.json.simple.parser.ParseException e = ByteCodeHelper.MapException<org.json.simple.parser.ParseException>(exception, ByteCodeHelper.MapFlags.NoRemapping);
                 dev.verboseERROR(new StringBuilder().append("req: -->").append(json).append("<--").ToString());
                 dev.verboseERROR(e.getMessage());
             }
-            catch (UnsupportedEncodingException exception3)
+            catch (UnsupportedEncodingException e)
             {
-                UnsupportedEncodingException e = ByteCodeHelper.MapException<UnsupportedEncodingException>(exception3, ByteCodeHelper.MapFlags.NoRemapping);
                 dev.verboseERROR(e.getMessage());
             }
-            catch (IOException exception4)
+            catch (IOException e)
             {
-                IOException e = ByteCodeHelper.MapException<IOException>(exception4, ByteCodeHelper.MapFlags.NoRemapping);
                 dev.verboseERROR(e.getMessage());
             }
             return null;
@@ -649,15 +633,13 @@ namespace com.zaldera.ifponto
                 string url = getOnlineUrl(dev);
                 return httpOnline(dev, url, post);
             }
-            catch (org.json.simple.parser.ParseException exception)
+            catch (org.json.simple.parser.ParseException e)
             {
-                org.json.simple.parser.ParseException e = ByteCodeHelper.MapException<org.json.simple.parser.ParseException>(exception, ByteCodeHelper.MapFlags.NoRemapping);
                 dev.verboseERROR(new StringBuilder().append("req: -->").append(json).append("<--").ToString());
                 dev.verboseERROR(e.getMessage());
             }
-            catch (IOException exception3)
+            catch (IOException e)
             {
-                IOException e = ByteCodeHelper.MapException<IOException>(exception3, ByteCodeHelper.MapFlags.NoRemapping);
                 dev.verboseERROR(e.getMessage());
             }
             return null;
