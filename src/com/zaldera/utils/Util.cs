@@ -27,17 +27,15 @@ namespace com.zaldera.utils
 
 			/// <summary>
 			/// Prints every argument for each object. Objects whose "a" equals "2" are neither
-			/// printed nor counted in array2[0]. Always returns 0, so jsonIter never stops early.
+			/// printed nor counted in aux[0]. Always returns 0, so jsonIter never stops early.
 			/// </summary>
 			[LineNumberTable(new byte[] { 110, 111, 43, 166, 119, 130, 107, 146 })]
 			[MethodImpl(MethodImplOptions.NoInlining)]
-			public int perform(JSONObject jsonObject, object[] array, int[] array2)
+			public int perform(JSONObject jsonObject, object[] args, int[] aux)
 			{
-				object[] array3 = array;
-				int i = array3.Length;
-				for (int j = 0; j < i; j++)
+				for (int j = 0; j < args.Length; j++)
 				{
-					object o = array3[j];
+					object o = args[j];
 					System.Console.Out.WriteLine(o);
 				}
 				if (Object.instancehelper_equals(jsonObject.get("a"), "2"))
@@ -45,7 +43,7 @@ namespace com.zaldera.utils
 					return 0;
 				}
 				System.Console.Out.WriteLine(jsonObject);
-				array2[0]++;
+				aux[0]++;
 				return 0;
 			}
 		}
@@ -62,27 +60,17 @@ namespace com.zaldera.utils
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public static object getFromFile(string str, bool readBytes)
 		{
-			int num;
-
-			if (readBytes)
-			{
-				num = 1;
-			}
-			else
-			{
-				num = 0;
-			}
-			JSONParser jSONParser = new JSONParser();
-			byte[] array;
+			JSONParser parser = new JSONParser();
+			byte[] bytes;
 
 			try
 			{
-				array = Files.readAllBytes(Paths.get(str, new string[0]));
-				if (num == 1)
+				bytes = Files.readAllBytes(Paths.get(str, new string[0]));
+				if (readBytes)
 				{
-					return array;
+					return bytes;
 				}
-				return jSONParser.parse(String.newhelper(array));
+				return parser.parse(String.newhelper(bytes));
 			}
 			catch (System.Exception th)
 			{
@@ -108,14 +96,14 @@ namespace com.zaldera.utils
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public static JSONArray loadJSONArrayFile(Verbosity v, string str)
 		{
-			JSONParser jSONParser = new JSONParser();
-			JSONArray jSONArray = null;
+			JSONParser parser = new JSONParser();
+			JSONArray jsonArray = null;
 			FileReader fileReader = null;
 
 			try
 			{
 				fileReader = new FileReader(str);
-				jSONArray = (JSONArray) jSONParser.parse(fileReader);
+				jsonArray = (JSONArray) parser.parse(fileReader);
 			}
 			catch (FileNotFoundException)
 			{
@@ -146,7 +134,7 @@ namespace com.zaldera.utils
 					fileReader.close();
 				}
 			}
-			return jSONArray;
+			return jsonArray;
 		}
 
 		/// <summary>
@@ -188,10 +176,10 @@ namespace com.zaldera.utils
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public static string unixTimestamp2Timestamp(Long l)
 		{
-			Calendar instance = Calendar.getInstance();
-			instance.setTimeZone(TimeZone.getTimeZone("GMT+00:00"));
-			instance.setTimeInMillis(l.longValue() * 1000L);
-			return String.format("%1$tY-%1$tm-%1$td %1$tH:%1$tM:%1$tS", new object[1] { instance });
+			Calendar calendar = Calendar.getInstance();
+			calendar.setTimeZone(TimeZone.getTimeZone("GMT+00:00"));
+			calendar.setTimeInMillis(l.longValue() * 1000L);
+			return String.format("%1$tY-%1$tm-%1$td %1$tH:%1$tM:%1$tS", new object[1] { calendar });
 		}
 
 		[LineNumberTable(new byte[]
@@ -200,7 +188,7 @@ namespace com.zaldera.utils
 			112, 233, 60, 232, 71, 127, 10, 127, 14
 		})]
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		public static void main(string[] array)
+		public static void main(string[] args)
 		{
 			JSONPrinter printer = new JSONPrinter();
 			JSONArray jsonArray = new JSONArray();
@@ -238,11 +226,9 @@ namespace com.zaldera.utils
 		public static string join(string separator, string[] strings)
 		{
 			string text = string.Empty;
-			string[] array = strings;
-			int i = array.Length;
-			for (int j = 0; j < i; j = checked(j + 1))
+			for (int j = 0; j < strings.Length; j++)
 			{
-				string value = array[j];
+				string value = strings[j];
 				text = new StringBuilder().append(text).append(value).append(separator)
 					.ToString();
 			}
@@ -261,10 +247,10 @@ namespace com.zaldera.utils
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public static URL getURL(string protocol, string host, string port, string file)
 		{
-			string value = String.format("%s://%s:%s/%s", new object[4] { protocol, host, port, file });
+			string spec = String.format("%s://%s:%s/%s", new object[4] { protocol, host, port, file });
 			try
 			{
-				return new URL((string)value);
+				return new URL(spec);
 			}
 			catch (System.Exception th)
 			{
@@ -285,21 +271,20 @@ namespace com.zaldera.utils
 			34, 199, 138, 108, 106, 99, 226, 59, 230, 72
 		})]
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		public static int jsonIter(JSONArray jsonArray, IfaceJSONIter ijsi, object[] args, int[] aux)
+		public static int jsonIter(JSONArray jsonArray, IfaceJSONIter callback, object[] args, int[] aux)
 		{
-			Iterator iterator = ((Iterable)jsonArray).iterator();
-			int num = 0;
+			Iterator iterator = jsonArray.iterator();
+			int count = 0;
 			while (iterator.hasNext())
 			{
 				JSONObject jsonObject = (JSONObject)iterator.next();
-				int num2 = ijsi.perform(jsonObject, args, aux);
-				if (num2 != 0)
+				if (callback.perform(jsonObject, args, aux) != 0)
 				{
                     break;
 				}
-				num = checked(num + 1);
+				count++;
 			}
-			return num;
+			return count;
 		}
 
 		[LineNumberTable(16)]
@@ -430,31 +415,29 @@ namespace com.zaldera.utils
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public virtual int perform(IfaceFilePerform ifp, string startsWith, string endsWith, object obj)
 		{
-			int num = 0;
+			int count = 0;
 			try
 			{
 				if (dir.isDirectory())
 				{
-					File[] array = dir.listFiles();
-					Arrays.sort(array, new ModifiedComparator(this));
-					File[] array2 = array;
-					int num2 = array2.Length;
-					for (int i = 0; i < num2; i++)
+					File[] files = dir.listFiles();
+					Arrays.sort(files, new ModifiedComparator(this));
+					for (int i = 0; i < files.Length; i++)
 					{
-						File file = array2[i];
+						File file = files[i];
 						string name = file.getName();
 						if (String.instancehelper_startsWith(name, startsWith) && String.instancehelper_endsWith(name, endsWith))
 						{
 							// The count rises before the callback, so a file whose callback throws
 							// is still counted in the value returned from the catch blocks.
-							num++;
+							count++;
 							// The path starts with the folder's last name element, not the full
 							// path given to the constructor. The callback's return value is not
 							// used, so every match is visited.
 							ifp.filePerform(new StringBuilder().append(dir.getName()).append(File.separator).append(name).ToString(), obj);
 						}
 					}
-					return num;
+					return count;
 				}
 				return 0;
 			}
@@ -469,7 +452,7 @@ namespace com.zaldera.utils
 			catch (IllegalArgumentException)
 			{
 			}
-			return num;
+			return count;
 		}
 
 		[Modifiers(Modifiers.Public | Modifiers.Static | Modifiers.Final)]
