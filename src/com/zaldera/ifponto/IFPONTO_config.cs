@@ -27,25 +27,25 @@ namespace com.zaldera.ifponto
 			// Keys that default to an empty string are still put so that every key exists in the
 			// map; a lookup that returns null means the key name is not one of these.
 			global::java.util.HashMap hashMap = new global::java.util.HashMap();
-			((global::java.util.AbstractMap)hashMap).put((object)"ATIVO", (object)"1");
-			((global::java.util.AbstractMap)hashMap).put((object)"MODO", (object)"0");
-			((global::java.util.AbstractMap)hashMap).put((object)"SYNCTIME", (object)"1");
-			((global::java.util.AbstractMap)hashMap).put((object)"QTD_OFF_FILES", (object)"50");
-			((global::java.util.AbstractMap)hashMap).put((object)"CLIENTID", (object)"");
-			((global::java.util.AbstractMap)hashMap).put((object)"CHAVE", (object)"");
-			((global::java.util.AbstractMap)hashMap).put((object)"READERS", (object)"");
-			((global::java.util.AbstractMap)hashMap).put((object)"CENTRALIZADORES", (object)"");
-			((global::java.util.AbstractMap)hashMap).put((object)"TIMEDIFF", (object)"");
-			((global::java.util.AbstractMap)hashMap).put((object)"ID", (object)"");
-			((global::java.util.AbstractMap)hashMap).put((object)"VERBOSITY", (object)"4");
-			((global::java.util.AbstractMap)hashMap).put((object)"VERBOSITY_PORT", (object)"9001");
-			((global::java.util.AbstractMap)hashMap).put((object)"WEBHOST", (object)"timeserver.example");
-			((global::java.util.AbstractMap)hashMap).put((object)"WEBPORT", (object)"443");
-			((global::java.util.AbstractMap)hashMap).put((object)"SIIN_PATH", (object)"siin_equipamentos.php");
-			((global::java.util.AbstractMap)hashMap).put((object)"ONLINE", (object)"online.php");
-			((global::java.util.AbstractMap)hashMap).put((object)"LOOP", (object)"50");
-			((global::java.util.AbstractMap)hashMap).put((object)"OFFLINE", (object)"offline.php");
-			((global::java.util.AbstractMap)hashMap).put((object)"DB", (object)"json_db.php?leitores=1");
+			hashMap.put("ATIVO", "1");
+			hashMap.put("MODO", "0");
+			hashMap.put("SYNCTIME", "1");
+			hashMap.put("QTD_OFF_FILES", "50");
+			hashMap.put("CLIENTID", "");
+			hashMap.put("CHAVE", "");
+			hashMap.put("READERS", "");
+			hashMap.put("CENTRALIZADORES", "");
+			hashMap.put("TIMEDIFF", "");
+			hashMap.put("ID", "");
+			hashMap.put("VERBOSITY", "4");
+			hashMap.put("VERBOSITY_PORT", "9001");
+			hashMap.put("WEBHOST", "timeserver.example");
+			hashMap.put("WEBPORT", "443");
+			hashMap.put("SIIN_PATH", "siin_equipamentos.php");
+			hashMap.put("ONLINE", "online.php");
+			hashMap.put("LOOP", "50");
+			hashMap.put("OFFLINE", "offline.php");
+			hashMap.put("DB", "json_db.php?leitores=1");
 			return hashMap;
 		}
 

@@ -82,7 +82,7 @@ namespace com.zaldera.utils
 					if (i < 1)
 						continue;
 					
-					System.String key = line.Substring(0, (i) - (0));
+					System.String key = line.Substring(0, i);
 					System.String val = line.Substring(i + 1);
 					
 					if (!hm.containsKey(key))
@@ -274,33 +274,27 @@ namespace com.zaldera.utils
 
 		public static System.String httpSendFile(Verbosity v, System.String host, System.String port, System.String dir, System.String query, System.String delimiter, byte[] barr)
 		{
-			System.String str = httpPerform(v, host, port, dir, query, delimiter, "multipart/form-data", barr);
-			return str;
+			return httpPerform(v, host, port, dir, query, delimiter, "multipart/form-data", barr);
 		}
 
 		public static System.String httpSendFile(Verbosity v, java.net.URL url, System.String delimiter, byte[] barr)
 		{
-			System.String str = httpPerform(v, url, delimiter, "multipart/form-data", barr);
-			return str;
+			return httpPerform(v, url, delimiter, "multipart/form-data", barr);
 		}
 
 		public static System.String httpGetContent(Verbosity v, System.String host, System.String port, System.String dir, System.String query, System.String delimiter)
 		{
-			System.String str = httpPerform(v, host, port, dir, query, delimiter, "application/x-www-form-urlencoded", null);
-			return str;
+			return httpPerform(v, host, port, dir, query, delimiter, "application/x-www-form-urlencoded", null);
 		}
 
 		public static System.String httpGetContent(Verbosity v, java.net.URL url, System.String delimiter)
 		{
-			System.String str = httpPerform(v, url, delimiter, "application/x-www-form-urlencoded", null);
-			return str;
+			return httpPerform(v, url, delimiter, "application/x-www-form-urlencoded", null);
 		}
 
 		public static JSONArray httpGetJSON(Verbosity v, System.String host, System.String port, System.String dir, System.String query)
 		{
-			JSONArray ja = httpJsonPost(v, host, port, dir, query, null);
-			
-			return ja;
+			return httpJsonPost(v, host, port, dir, query, null);
 		}
 	}
 }
