@@ -19,57 +19,58 @@ namespace org.json.simple
         /// "a, ,b," with "," gives "a", "", "b", "". An empty input gives one empty item, an empty
         /// delimiter gives the whole input as one item, and a null input or delimiter adds nothing.
         /// </summary>
-        public virtual void split(string str1, string str2, java.util.List l)
+        public virtual void split(string text, string delimiter, java.util.List list)
         {
-            if (str1 == null || str2 == null)
+            if (text == null || delimiter == null)
             {
                 return;
             }
-            int num = 0;
-            int num2;
+            int end = 0;
+            int start;
             do
             {
-                num2 = num;
-                num = str1.IndexOf(str2, num, StringComparison.Ordinal);
-                if (num == -1 || str2.Length == 0)
+                start = end;
+                end = text.IndexOf(delimiter, end, StringComparison.Ordinal);
+                if (end == -1 || delimiter.Length == 0)
                 {
                     break;
                 }
-                l.add(java.lang.String.instancehelper_trim(str1.Substring(num2, num - num2)));
-                num += str2.Length;
+                list.add(java.lang.String.instancehelper_trim(text.Substring(start, end - start)));
+                end += delimiter.Length;
             }
-            while (num != -1);
-            l.add(java.lang.String.instancehelper_trim(str1.Substring(num2)));
+            while (end != -1);
+            list.add(java.lang.String.instancehelper_trim(text.Substring(start)));
         }
 
         /// <summary>
-        /// When b is true, each character of str2 is a delimiter and empty tokens are skipped, so
-        /// "a;;b" with ";" gives "a", "b". Whitespace-only tokens still become "" after trimming.
+        /// When tokenize is true, each character of delimiter is a delimiter and empty tokens are
+        /// skipped, so "a;;b" with ";" gives "a", "b". Whitespace-only tokens still become ""
+        /// after trimming.
         /// </summary>
-        public virtual void split(string str1, string str2, java.util.List l, bool b)
+        public virtual void split(string text, string delimiter, java.util.List list, bool tokenize)
         {
-            if (str1 == null || str2 == null)
+            if (text == null || delimiter == null)
             {
                 return;
             }
-            if (b)
+            if (tokenize)
             {
-                java.util.StringTokenizer stringTokenizer = new java.util.StringTokenizer(str1, str2);
+                java.util.StringTokenizer stringTokenizer = new java.util.StringTokenizer(text, delimiter);
                 while (stringTokenizer.hasMoreTokens())
                 {
-                    l.add(java.lang.String.instancehelper_trim(stringTokenizer.nextToken()));
+                    list.add(java.lang.String.instancehelper_trim(stringTokenizer.nextToken()));
                 }
             }
             else
             {
-                split(str1, str2, l);
+                split(text, delimiter, list);
             }
         }
 
         /// <summary>
         /// Joins with str and does no escaping. An empty list gives "".
         /// </summary>
-        public virtual string toString(string str)
+        public virtual string toString(string separator)
         {
             java.lang.StringBuffer stringBuffer = new java.lang.StringBuffer();
             for (int num = 0; num < items.size(); num++)
@@ -79,7 +80,7 @@ namespace org.json.simple
                     stringBuffer.append(items.get(num));
                     continue;
                 }
-                stringBuffer.append(str);
+                stringBuffer.append(separator);
                 stringBuffer.append(items.get(num));
             }
             return stringBuffer.toString();
@@ -90,24 +91,24 @@ namespace org.json.simple
             this.items = new java.util.ArrayList();
         }
 
-        public ItemList(string str) : this()
+        public ItemList(string text) : this()
         {
-            this.split(str, this.sp, this.items);
+            this.split(text, this.sp, this.items);
         }
 
-        public ItemList(string str1, string str2) : this()
+        public ItemList(string text, string separator) : this()
         {
-            this.sp = str2;
-            this.split(str1, str2, this.items);
+            this.sp = separator;
+            this.split(text, separator, this.items);
         }
 
         /// <summary>
         /// Unlike the two-string constructor, this leaves sp at ",", so toString still joins with
         /// commas.
         /// </summary>
-        public ItemList(string str1, string str2, bool b) : this()
+        public ItemList(string text, string delimiter, bool tokenize) : this()
         {
-            this.split(str1, str2, this.items, b);
+            this.split(text, delimiter, this.items, tokenize);
         }
 
         /// <summary>
@@ -123,27 +124,27 @@ namespace org.json.simple
             return (string[])this.items.toArray(new string[0]);
         }
 
-        public virtual void setSP(string str)
+        public virtual void setSP(string separator)
         {
-            this.sp = str;
+            this.sp = separator;
         }
 
-        public virtual void add(int i, string str)
+        public virtual void add(int index, string item)
         {
-            if (str == null)
+            if (item == null)
             {
                 return;
             }
-            this.items.add(i, java.lang.String.instancehelper_trim(str));
+            this.items.add(index, java.lang.String.instancehelper_trim(item));
         }
 
-        public virtual void add(string str)
+        public virtual void add(string item)
         {
-            if (str == null)
+            if (item == null)
             {
                 return;
             }
-            this.items.add(java.lang.String.instancehelper_trim(str));
+            this.items.add(java.lang.String.instancehelper_trim(item));
         }
 
         public virtual void addAll(ItemList il)
@@ -151,24 +152,24 @@ namespace org.json.simple
             this.items.addAll(il.items);
         }
 
-        public virtual void addAll(string str)
+        public virtual void addAll(string text)
         {
-            this.split(str, this.sp, this.items);
+            this.split(text, this.sp, this.items);
         }
 
-        public virtual void addAll(string str1, string str2)
+        public virtual void addAll(string text, string delimiter)
         {
-            this.split(str1, str2, this.items);
+            this.split(text, delimiter, this.items);
         }
 
-        public virtual void addAll(string str1, string str2, bool b)
+        public virtual void addAll(string text, string delimiter, bool tokenize)
         {
-            this.split(str1, str2, this.items, b);
+            this.split(text, delimiter, this.items, tokenize);
         }
 
-        public virtual string get(int i)
+        public virtual string get(int index)
         {
-            return (string)this.items.get(i);
+            return (string)this.items.get(index);
         }
 
         public virtual int size()

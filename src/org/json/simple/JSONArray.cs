@@ -37,9 +37,9 @@ namespace org.json.simple
             return this.iterator();
         }
 
-        bool java.util.List.remove(object _param1)
+        bool java.util.List.remove(object o)
         {
-            return this.remove(_param1);
+            return this.remove(o);
         }
 
         int java.util.List.size()
@@ -47,9 +47,9 @@ namespace org.json.simple
             return this.size();
         }
 
-        object[] java.util.List.toArray(object[] _param1)
+        object[] java.util.List.toArray(object[] a)
         {
-            return this.toArray(_param1);
+            return this.toArray(a);
         }
 
         object[] java.util.List.toArray()
@@ -57,9 +57,9 @@ namespace org.json.simple
             return this.toArray();
         }
 
-        object java.util.List.get(int _param1)
+        object java.util.List.get(int index)
         {
-            return this.get(_param1);
+            return this.get(index);
         }
 
         object java.util.List.remove(int index)
@@ -82,14 +82,14 @@ namespace org.json.simple
             return this.isEmpty();
         }
 
-        bool java.util.List.equals(object _param1)
+        bool java.util.List.equals(object o)
         {
-            return this.equals(_param1);
+            return this.equals(o);
         }
 
-        bool java.util.List.removeAll(java.util.Collection _param1)
+        bool java.util.List.removeAll(java.util.Collection c)
         {
-            return this.removeAll(_param1);
+            return this.removeAll(c);
         }
 
         bool java.util.List.addAll(java.util.Collection c)
@@ -102,9 +102,9 @@ namespace org.json.simple
             return this.contains(o);
         }
 
-        java.util.List java.util.List.subList(int _param1, int _param2)
+        java.util.List java.util.List.subList(int fromIndex, int toIndex)
         {
-            return this.subList(_param1, _param2);
+            return this.subList(fromIndex, toIndex);
         }
 
         int java.util.List.indexOf(object o)
@@ -127,9 +127,9 @@ namespace org.json.simple
             return this.listIterator();
         }
 
-        bool java.util.List.containsAll(java.util.Collection _param1)
+        bool java.util.List.containsAll(java.util.Collection c)
         {
-            return this.containsAll(_param1);
+            return this.containsAll(c);
         }
 
         bool java.util.List.addAll(int index, java.util.Collection c)
@@ -137,14 +137,14 @@ namespace org.json.simple
             return this.addAll(index, c);
         }
 
-        bool java.util.List.retainAll(java.util.Collection _param1)
+        bool java.util.List.retainAll(java.util.Collection c)
         {
-            return this.retainAll(_param1);
+            return this.retainAll(c);
         }
 
-        void java.util.List.replaceAll(java.util.function.UnaryOperator _param1)
+        void java.util.List.replaceAll(java.util.function.UnaryOperator op)
         {
-            this.replaceAll(_param1);
+            this.replaceAll(op);
         }
 
         void java.util.List.sort(java.util.Comparator c)
@@ -172,9 +172,9 @@ namespace org.json.simple
             return this.add(obj);
         }
 
-        object[] java.util.Collection.toArray(object[] _param1)
+        object[] java.util.Collection.toArray(object[] a)
         {
-            return this.toArray(_param1);
+            return this.toArray(a);
         }
 
         java.util.Iterator java.util.Collection.iterator()
@@ -207,14 +207,14 @@ namespace org.json.simple
             return this.toArray();
         }
 
-        bool java.util.Collection.remove(object _param1)
+        bool java.util.Collection.remove(object o)
         {
-            return this.remove(_param1);
+            return this.remove(o);
         }
 
-        bool java.util.Collection.containsAll(java.util.Collection _param1)
+        bool java.util.Collection.containsAll(java.util.Collection c)
         {
-            return this.containsAll(_param1);
+            return this.containsAll(c);
         }
 
         bool java.util.Collection.addAll(java.util.Collection c)
@@ -222,9 +222,9 @@ namespace org.json.simple
             return this.addAll(c);
         }
 
-        bool java.util.Collection.removeAll(java.util.Collection _param1)
+        bool java.util.Collection.removeAll(java.util.Collection c)
         {
-            return this.removeAll(_param1);
+            return this.removeAll(c);
         }
 
         bool java.util.Collection.removeIf(java.util.function.Predicate filter)
@@ -232,9 +232,9 @@ namespace org.json.simple
             return this.removeIf(filter);
         }
 
-        bool java.util.Collection.retainAll(java.util.Collection _param1)
+        bool java.util.Collection.retainAll(java.util.Collection c)
         {
-            return this.retainAll(_param1);
+            return this.retainAll(c);
         }
 
         void java.util.Collection.clear()
@@ -310,9 +310,7 @@ namespace org.json.simple
             // Walks the list with its iterator, so for an ArrayList, changing the list while it is
             // being written throws ConcurrentModificationException.
             java.util.Iterator iterator = list.iterator();
-            // 91, 44 and 93 are the char codes of '[', ',' and ']', matching the characters used
-            // in toJSONString.
-            _out.write(91);
+            _out.write('[');
             while (iterator.hasNext())
             {
                 // The comma goes before every element but the first, so there is never a trailing
@@ -323,7 +321,7 @@ namespace org.json.simple
                 }
                 else
                 {
-                    _out.write(44);
+                    _out.write(',');
                 }
                 object obj = iterator.next();
                 // Nulls are written directly and never passed to JSONValue; every other element is
@@ -337,7 +335,7 @@ namespace org.json.simple
                     JSONValue.writeJSONString(obj, _out);
                 }
             }
-            _out.write(93);
+            _out.write(']');
         }
 
         // Follows the same rules as writeJSONString but builds a string, so no IOException is
