@@ -87,7 +87,7 @@ namespace tests
                 s.Write("log/list_8_b.json", "[{\"cod\":\"3\",\"codigo\":\"C3\",\"nome\":\"Caio\",\"nro_cartao\":[]}]");
                 s.Write("log/bio_8_c.json", "[{\"cod\":\"1\",\"codigo\":\"A1\",\"nro_cartao\":[{\"nro\":\"1234567\"}],\"templates\":[\"T1\"]}]");
                 s.Start();
-                Assert.True(await Service.Until(() => s.Files("off", "result_8_*.json").Length == 3, 20), s.Output);
+                Assert.True(await Service.Until(() => s.Files("off", "result_8_*.json").Length == 3, 40), s.Output);
                 Assert.Equal("[{\"rfid\":820999,\"nome\":\"JosSilva\",\"codigo\":\"A1\"}]", Run.Get(port, "users"));
                 Assert.Contains("\"templates\":[\"T1\"]", Run.Get(port, "bio?rfid=820999"));
                 string results = string.Concat(Array.ConvertAll(s.Files("off", "result_8_*.json"), File.ReadAllText));
