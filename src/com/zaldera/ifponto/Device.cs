@@ -783,9 +783,9 @@ namespace com.zaldera.ifponto
 					{
 						java.lang.System.exit(10);
 					}
-					JSONArray jsonarray2 = new JSONArray();
-					device.sendUsers(jsonarray, jsonarray2);
-					java.lang.System.@out.println(jsonarray2);
+					JSONArray jsonarrayResult = new JSONArray();
+					device.sendUsers(jsonarray, jsonarrayResult);
+					java.lang.System.@out.println(jsonarrayResult);
 				}
 				else if (strarr[1].Equals("getUsers"))
 				{
@@ -804,9 +804,9 @@ namespace com.zaldera.ifponto
 					{
 						java.lang.System.exit(10);
 					}
-					JSONArray jsonarray2 = new JSONArray();
-					device.sendBio(jsonarray, jsonarray2);
-					java.lang.System.@out.println(jsonarray2);
+					JSONArray jsonarrayResult = new JSONArray();
+					device.sendBio(jsonarray, jsonarrayResult);
+					java.lang.System.@out.println(jsonarrayResult);
 				}
 				else if (strarr[1].Equals("getBio"))
 				{

@@ -94,9 +94,9 @@ namespace com.zaldera.ifponto
                 ostream.close();
                 istream.close();
             }
-            catch (IOException exception2)
+            catch (IOException exception)
             {
-                System.err.println(exception2.getMessage());
+                System.err.println(exception.getMessage());
             }
             return user;
         }

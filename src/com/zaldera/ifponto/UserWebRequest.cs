@@ -254,11 +254,11 @@ namespace com.zaldera.ifponto
 		}
 		public virtual void showParams()
 		{
-			int num = 0;
-			while (this.headers[num] != null)
+			int i = 0;
+			while (this.headers[i] != null)
 			{
-				this.verboseDEBUG(this.headers[num]);
-				num++;
+				this.verboseDEBUG(this.headers[i]);
+				i++;
 			}
 			this.verboseDEBUG("path: " + this.path);
 			this.verboseDEBUG("query: " + this.query);
@@ -275,8 +275,8 @@ namespace com.zaldera.ifponto
 		}
 		protected internal virtual int sendQueue()
 		{
-			org.json.simple.JSONArray jSONArray = new org.json.simple.JSONArray();
-			int num = 0;
+			org.json.simple.JSONArray queue = new org.json.simple.JSONArray();
+			int count = 0;
 			lock (ikvm.@internal.ClassLiteral<UserWebRequest>.Value)
 			{
 				java.util.Iterator it = UserWebRequest.onlineRequest.entrySet().iterator();
@@ -289,14 +289,14 @@ namespace com.zaldera.ifponto
 					{
 						continue;
 					}
-					org.json.simple.JSONObject jSONObject = new org.json.simple.JSONObject();
-					jSONObject.put("nro", userWebRequest.nro);
-					jSONObject.put("users", users);
-					jSONArray.@add(jSONObject);
-					num++;
+					org.json.simple.JSONObject item = new org.json.simple.JSONObject();
+					item.put("nro", userWebRequest.nro);
+					item.put("users", users);
+					queue.@add(item);
+					count++;
 				}
 			}
-			string text = jSONArray.toJSONString();
+			string text = queue.toJSONString();
 			this.dos.writeBytes(UserWebRequest.IF_HTTP_200);
 			this.dos.writeBytes(UserWebRequest.HTTP_JSON_HEADER);
 			this.dos.writeBytes("Content-Length: " + java.lang.String.instancehelper_length(text));
@@ -305,7 +305,7 @@ namespace com.zaldera.ifponto
 			this.br.close();
 			this.dos.close();
 			this.sock.close();
-			return num;
+			return count;
 		}
 		private static int initImages(UserWebRequest request)
 		{

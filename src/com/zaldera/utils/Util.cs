@@ -119,13 +119,13 @@ namespace com.zaldera.utils
 			}
 			catch (System.Exception ex)
 			{
-				ClassCastException ex2 = ByteCodeHelper.MapException<ClassCastException>(ex, ByteCodeHelper.MapFlags.None);
-				if (ex2 == null)
+				ClassCastException castException = ByteCodeHelper.MapException<ClassCastException>(ex, ByteCodeHelper.MapFlags.None);
+				if (castException == null)
 				{
 					throw;
 				}
 				v.verboseERROR(new StringBuilder().append("Erro ao tentar ler JSON: ").append(str).append("'").ToString());
-				v.verboseERROR(Throwable.instancehelper_getMessage(ex2));
+				v.verboseERROR(Throwable.instancehelper_getMessage(castException));
 			}
 			finally
 			{

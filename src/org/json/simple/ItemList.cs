@@ -73,15 +73,15 @@ namespace org.json.simple
         public virtual string toString(string separator)
         {
             java.lang.StringBuffer stringBuffer = new java.lang.StringBuffer();
-            for (int num = 0; num < items.size(); num++)
+            for (int i = 0; i < items.size(); i++)
             {
-                if (num == 0)
+                if (i == 0)
                 {
-                    stringBuffer.append(items.get(num));
+                    stringBuffer.append(items.get(i));
                     continue;
                 }
                 stringBuffer.append(separator);
-                stringBuffer.append(items.get(num));
+                stringBuffer.append(items.get(i));
             }
             return stringBuffer.toString();
         }
