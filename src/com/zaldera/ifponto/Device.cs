@@ -72,8 +72,8 @@ namespace com.zaldera.ifponto
 		/// </summary>
 		public virtual int processPrebio()
 		{
-			Device.TemplatesIter gTemplates = new Device.TemplatesIter(this);
-			Device.PrebioIter callBack = new Device.PrebioIter(this, gTemplates);
+			Device.TemplatesIter templatesIter = new Device.TemplatesIter(this);
+			Device.PrebioIter callBack = new Device.PrebioIter(this, templatesIter);
 			int batchsProcessados = 0;
 			// The loop ends only when getByNro returns null, so each batch is marked OK before the
 			// next lookup.

@@ -52,11 +52,11 @@ namespace com.zaldera.ifponto
         {
             User user = null;
             FileInputStream istream = null;
-            ObjectInputStream ostream;
+            ObjectInputStream objectStream;
             try
             {
                 istream = new FileInputStream(filename);
-                ostream = new ObjectInputStream(istream);
+                objectStream = new ObjectInputStream(istream);
             }
             catch (IOException exception)
             {
@@ -71,12 +71,12 @@ namespace com.zaldera.ifponto
             }
             try
             {
-                User aux = user = (User) ostream.readObject();
+                User aux = user = (User) objectStream.readObject();
                 User u;
                 // Holders are read back one object at a time and relinked in file order, so the
                 // order the list was saved in, ascending by card, is kept. The loop normally ends
                 // on EOFException at the end of the stream.
-                while ((u = (User) ostream.readObject()) != null)
+                while ((u = (User) objectStream.readObject()) != null)
                 {
                     aux.next = u;
                     aux = u;
@@ -91,7 +91,7 @@ namespace com.zaldera.ifponto
             }
             try
             {
-                ostream.close();
+                objectStream.close();
                 istream.close();
             }
             catch (IOException exception)

@@ -52,9 +52,9 @@ namespace com.zaldera.ifponto
 			private State(string name, int ordinal) : base(name, ordinal)
 			{
 			}
-			public static UserWebRequest.State valueOf(string str)
+			public static UserWebRequest.State valueOf(string name)
 			{
-				return (UserWebRequest.State)java.lang.Enum.valueOf(ikvm.@internal.ClassLiteral<UserWebRequest.State>.Value, str);
+				return (UserWebRequest.State)java.lang.Enum.valueOf(ikvm.@internal.ClassLiteral<UserWebRequest.State>.Value, name);
 			}
 		}
 		private sealed class RequestMonitor : java.lang.Runnable
